@@ -1,0 +1,50 @@
+namespace Lycoris.Core.Async;
+
+public class LimitedTask
+{
+    public readonly Task GenericTask;
+    public readonly AsyncResultResolver Resolver;
+
+
+    public LimitedTask(Task task, AsyncResultResolver resolver)
+    {
+        GenericTask = task;
+        this.Resolver = resolver;
+    }
+
+    /// <summary>
+    /// IsCompleted is already true for faulted tasks as well.
+    /// </summary>
+    public bool IsFinished => GenericTask.IsCompleted || GenericTask.IsFaulted;
+    
+    private bool ForceResolve { get; set; }
+
+    public void ResolveNext()
+    {
+        ForceResolve = true;
+    }
+
+    /// <summary>
+    /// Runs a task that was never started on the calling thread; otherwise blocks until it ends.
+    /// </summary>
+    public void Resolve()
+    {
+        if (GenericTask.Status == TaskStatus.Created)
+        {
+            GenericTask.RunSynchronously();
+            return;
+        }
+        GenericTask.Wait();
+    }
+}
+
+public class LimitedTask<T>(Task<T> task, AsyncResultResolver resolver) : LimitedTask(task, resolver)
+{
+    public readonly Task<T> Task = task;
+    private T result;
+
+    /// <summary>
+    /// Blocks on first call. A non-null result is cached for later calls.
+    /// </summary>
+    public T Get() => result ??= AsyncTaskManager.Get(Task);
+}

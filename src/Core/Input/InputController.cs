@@ -1,0 +1,9 @@
+namespace Lycoris.Core.Input;
+
+/// <summary>
+/// Adds no members of its own and behaves exactly as Component.
+/// </summary>
+public class InputController : Component
+{
+    
+}

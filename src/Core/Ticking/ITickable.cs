@@ -1,0 +1,3 @@
+using Lycoris.Discovery;
+
+namespace Lycoris.Core.Ticking;

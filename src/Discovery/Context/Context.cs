@@ -1,0 +1,11 @@
+using Lycoris.Core;
+
+namespace Lycoris.Discovery.Context;
+
+/// <summary>
+/// Holds one Attributes set per context instance.
+/// </summary>
+abstract class Context
+{
+    public Attributes Attributes { get; } = new();
+}

@@ -1,0 +1,7 @@
+using Lycoris.Graphics.Lights;
+using Lycoris.Graphics.Shader;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Lycoris.Graphics.Material.Extensions;

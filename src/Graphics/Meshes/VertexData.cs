@@ -1,0 +1,5 @@
+using Microsoft.Xna.Framework;
+
+using Lycoris.Core.Exception;
+
+namespace Lycoris.Graphics.Meshes;

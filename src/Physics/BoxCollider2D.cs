@@ -1,0 +1,21 @@
+using System.Text.Json.Serialization;
+
+using Lycoris.Backend.Attributes;
+using Lycoris.Core;
+using Lycoris.Core.Hooks;
+using Lycoris.Core.Object;
+using Lycoris.Discovery.Annotations;
+
+using Microsoft.Xna.Framework;
+
+namespace Lycoris.Physics;
+
+/// <summary>
+/// A collider with a 2D box size.
+/// </summary>
+[NeedsMixin]
+[ShowInUI("BoxCollider2D")]
+public interface BoxCollider2D : Collider
+{
+    public Size Size { get; set; }
+}

@@ -1,0 +1,14 @@
+namespace Lycoris.Pipeline.Gtlf;
+
+/// <summary>
+/// Values follow the OpenGL component type codes used by glTF accessors.
+/// </summary>
+public enum GtlfDataType
+{
+    Byte = 0x1400,
+    UnsignedByte = 0x1401,
+    Short = 0x1402,
+    UnsignedShort = 0x1403,
+    UnsignedInt = 0x1405,
+    Float = 0x1406
+}

@@ -1,0 +1,8 @@
+namespace Lycoris.Pipeline;
+
+/// <summary>
+/// Currently has no members.
+/// </summary>
+public class LycorisFile
+{
+}

@@ -1,0 +1,49 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Lycoris.Util;
+
+public static class QuaternionExtensions
+{
+    /// <summary>
+    /// Returns a copy with any given component replaced; null arguments keep the original.
+    /// </summary>
+    public static Quaternion Copy(this Quaternion vector3,
+        float? x = null, float? y = null, float? z = null, float? w = null)
+    {
+        return new Quaternion(
+            x ?? vector3.X, y ?? vector3.Y, z ?? vector3.Z, w ?? vector3.W
+        );
+    }
+        
+    public static Vector3 ToEulerAngles(this Quaternion quaternion)
+    {
+        // Normalizes the local copy, as the parameter is passed by value, so the caller's
+        // quaternion is unchanged.
+        quaternion.Normalize();
+
+        var (x, y, z, w) = quaternion;
+
+        float rotationX = (float)Math.Atan2(2.0f * (w * y + x * z), 1.0f - 2.0f * (y * y + x * x));
+        // Asin needs its argument in [-1, 1]; rounding near gimbal lock can push it out and yield
+        // NaN.
+        float rotationY = (float)Math.Asin(2.0f * (w * x - y * z));
+        float rotationZ = (float)Math.Atan2(2.0f * (w * z + x * y), 1.0f - 2.0f * (z * z + x * x));
+
+        // Results are in degrees, matching CreateRotationMatrix's input.
+        return new Vector3(
+            MathHelper.ToDegrees(rotationX),
+            MathHelper.ToDegrees(rotationY),
+            MathHelper.ToDegrees(rotationZ)
+        );
+    }
+
+    public static Vector3 ToRadians(this Vector3 degrees)
+    {
+        return new Vector3(
+            MathHelper.ToRadians(degrees.X),
+            MathHelper.ToRadians(degrees.Y),
+            MathHelper.ToRadians(degrees.Z)
+        );
+    }
+}
