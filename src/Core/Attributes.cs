@@ -1,6 +1,6 @@
 using System.Data;
 
-namespace Lycoris.Core;
+namespace Lycoris.Core.Object.Attributes;
 
 /// <summary>
 /// Typed property store. Each entry keeps its value with the read-only flag of the key that wrote

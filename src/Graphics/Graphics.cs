@@ -7,6 +7,7 @@ using Lycoris.Graphics.Shader;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Color = Microsoft.Xna.Framework.Color;
+using IDrawable = Lycoris.Core.Object.IDrawable;
 
 namespace Lycoris.Graphics;
 
@@ -26,6 +27,12 @@ internal class Graphics : GraphicsApi
 	private readonly EngineHooks hooks;
 	private const float NearPlane = 0f;
 	private const float FarPlane = 1f;
+
+	internal Graphics(Engine engine, GraphicsDeviceManager manager, EngineHooks hooks) : base(manager)
+	{
+		this.engine = engine;
+		this.hooks = hooks;
+	}
 
 	public void Initialize()
 	{

@@ -1,3 +1,4 @@
+using Lycoris.Core;
 using Lycoris.Core.Object;
 using Lycoris.Graphics;
 using Lycoris.Logging;

@@ -1,7 +1,6 @@
 using System;
 using Lycoris.Core.Exception;
 using Lycoris.Logging;
-using NotSupportedException = Lycoris.Core.Exception.NotSupportedException;
 
 namespace Lycoris.Pipeline;
 

@@ -5,12 +5,12 @@ namespace Lycoris.Util;
 
 public static class VectorHelper
 {
-    public static Microsoft.Xna.Framework.Vector4 Vector4FromFloats(List<float> floats)
+    public static Microsoft.Xna.Framework.Vector4 Vector4FromFloats(this List<float> floats)
     {
         return new Microsoft.Xna.Framework.Vector4(floats[0], floats[1], floats[2], floats[3]);
     }
 
-    public static Microsoft.Xna.Framework.Vector3 Vector3FromFloats(List<float> floats)
+    public static Microsoft.Xna.Framework.Vector3 Vector3FromFloats(this List<float> floats)
     {
         return new Microsoft.Xna.Framework.Vector3(floats[0], floats[1], floats[2]);
     }

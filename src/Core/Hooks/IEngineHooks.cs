@@ -7,5 +7,6 @@ internal interface IEngineHooks
 {
     void AddHook(IInitializationEngineHook hook, HookStep step);
     void AddHook(IUpdateEngineHook hook, HookStep step);
+    void AddHook(IFixedUpdateEngineHook hook, HookStep step);
     void AddHook(IDrawEngineHook hook, HookStep step);
 }

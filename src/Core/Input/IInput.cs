@@ -1,3 +1,5 @@
+using Microsoft.Xna.Framework.Input;
+
 namespace Lycoris.Core.Input;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using Lycoris.Core.Object;
+
 namespace Lycoris.Core.Input;
 
 /// <summary>

@@ -1,9 +1,6 @@
-namespace Lycoris.Core.Input;
+using Microsoft.Xna.Framework.Input;
 
-public interface IKeybind
-{
-    bool Trigger();
-}
+namespace Lycoris.Core.Input;
 
 /// <summary>
 /// Each HashSet is one combination. The bind fires when every key of any one combination is held.

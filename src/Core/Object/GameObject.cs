@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lycoris.Core.Exception;
+using Lycoris.Backend.Reflections;
 using Lycoris.Core.Object.Attributes;
 using Lycoris.Discovery.Annotations;
-using Lycoris.Discovery.Serialization;
 using Lycoris.Pipeline.Serialization;
 using Lycoris.Pipeline.Template;
 

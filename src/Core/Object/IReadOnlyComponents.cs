@@ -7,13 +7,10 @@ using Lycoris.Core;
 using Lycoris.Core.Exception;
 using Lycoris.Discovery;
 using Lycoris.Discovery.Context;
-using Lycoris.Discovery.Context.Overlays;
 using Lycoris.Graphics;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Pipeline;
-using Lycoris.Scripting;
 using Lycoris.Discovery.Annotations;
-using Lycoris.Backend.Editor;
 using Lycoris.Logging;
 using Lycoris.Backend.Attributes;
 

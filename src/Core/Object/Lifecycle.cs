@@ -10,6 +10,7 @@ internal enum Lifecycle
     Loaded = 1 << 0,
     Active = 1 << 1,
     Disabled = 1 << 2,
+    Awake = 1 << 3,
 
     Initialized = 1 << 4,
     Started = 1 << 5 | Initialized,

@@ -39,6 +39,6 @@ internal static class LifecycleExtensions
             lifecycle == Lifecycle.Uninitialized ? State.Uninitialized :
             lifecycle.HasFlag(Lifecycle.Active) && !lifecycle.HasFlag(Lifecycle.Disabled)
                 ? State.Active
-                : State.Disabled;
+                : State.Inactive;
     }
 }

@@ -1,4 +1,4 @@
-using Lycoris.Backend;
+using Lycoris.Backend.Reflections;
 using Lycoris.Core.Hooks;
 
 namespace Lycoris.Core.Object;
@@ -48,8 +48,8 @@ public class Objects
     public IEnumerable<T> FindAll<T>() where T : GameObject => gameObjects.OfType<T>();
     public T? Find<T>() where T : GameObject => gameObjects.OfType<T>().FirstOrDefault();
     
-    public T Create<T>(Attributes? attributes = null, params object[] args) where T : GameObject => Create(() => Reflections.Constructors.Construct<T>(args), attributes);
-    public T Create<T>(Func<T> constructor, Attributes? attributes = null) where T : GameObject
+    public T Create<T>(Attributes.Attributes? attributes = null, params object[] args) where T : GameObject => Create(() => Constructors.Construct<T>(args), attributes);
+    public T Create<T>(Func<T> constructor, Attributes.Attributes? attributes = null) where T : GameObject
     {
         var gameObject = Factory.Construct(constructor, attributes);
         // With creation disabled, the object is still constructed and returned but never queued,
@@ -124,7 +124,7 @@ public class Objects
                         {
                             component.Update();
                         }
-                        catch (Exception e)
+                        catch (System.Exception e)
                         {
                             component.Logger.Error(e);
                         }
@@ -166,7 +166,7 @@ public class Objects
                     {
                         component.FixedUpdate();
                     }
-                    catch (Exception e)
+                    catch (System.Exception e)
                     {
                         component.Logger.Error(e);
                     }

@@ -1,4 +1,5 @@
 using Lycoris.Core;
+using Lycoris.Core.Object.Attributes;
 
 namespace Lycoris.Discovery.Context;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Lycoris.Core;
 using Lycoris.Core.Object;
 using Lycoris.Discovery.Annotations;
-using Lycoris.Discovery.Exceptions;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Pipeline;
 using Lycoris.Pipeline.Serialization;

@@ -1,15 +1,15 @@
-using Lycoris.Backend.Exception;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Backend;
+using Render = Lycoris.Backend.Render;
 using Lycoris.Backend.Platform.OpenGL;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Core;
 using Lycoris.Core.Object;
-using Lycoris.Core.Attachment;
 using Lycoris.Graphics.Shader;
 using Color = Microsoft.Xna.Framework.Color;
+using IDrawable = Lycoris.Core.Object.IDrawable;
 
 namespace Lycoris.Graphics.Geometry;
 

@@ -9,3 +9,10 @@ public interface IMaterialExtension : IShaderExtension
 {
     public IMaterial Material { get; init; }
 }
+
+/// <summary>
+/// A material extension that only applies to shaders of type T or a subclass of it.
+/// </summary>
+public interface IMaterialExtension<in T> : IMaterialExtension, IShaderExtension<T> where T : ShaderPrincipal
+{
+}

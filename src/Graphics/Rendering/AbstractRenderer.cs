@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Lycoris.Backend.Platform.OpenGL;
 using Lycoris.Backend.Props;
-using Lycoris.Core.Extensions;
 using Lycoris.Core.Object;
 using Lycoris.Discovery.Annotations;
 using Lycoris.Pipeline;

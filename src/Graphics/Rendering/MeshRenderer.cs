@@ -2,7 +2,6 @@ using Lycoris.Backend.Platform.OpenGL;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Backend.Render;
 using Lycoris.Core;
-using Lycoris.Core.Extensions;
 using Lycoris.Graphics.Meshes;
 using Lycoris.Graphics.Shader;
 using Lycoris.Pipeline.Serialization;

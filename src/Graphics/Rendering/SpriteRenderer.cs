@@ -1,4 +1,3 @@
-using Lycoris.Core.Extensions;
 using Lycoris.Discovery;
 using Lycoris.Discovery.Annotations;
 using Lycoris.Pipeline;

@@ -4,7 +4,6 @@ using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Backend.Props;
 using Lycoris.Backend.Render;
 using Lycoris.Core;
-using Lycoris.Core.Extensions;
 using Lycoris.Discovery;
 using Lycoris.Discovery.Annotations;
 using Lycoris.Graphics.Shader;

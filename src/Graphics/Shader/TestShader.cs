@@ -1,4 +1,3 @@
-using Lycoris.Resource.Types;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

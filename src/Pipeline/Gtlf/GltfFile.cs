@@ -43,14 +43,14 @@ public class GltfFile
         // https://registry.khronos.org/glTF/specs/2.0/glTF-2.0.html#glb-file-format-specification
 
         //Header
-        uint magic = stream.ReadInt(4);
+        uint magic = (uint)stream.ReadInt(4);
         // The value compared is the first four bytes read as a little-endian integer.
         if (magic != 0x46546C67)
             throw new FileFormatException("Invalid file format");
         // ReSharper disable once UnusedVariable
-        uint version = stream.ReadInt(4);
+        uint version = (uint)stream.ReadInt(4);
         // Total file length from the header, kept so chunk lengths can be checked against it.
-        uint length = stream.ReadInt(4);
+        uint length = (uint)stream.ReadInt(4);
         fileLength = length;
         
         // Json chunk
@@ -221,7 +221,7 @@ public class GltfFile
         uint chunkLength;
         try
         {
-            chunkLength = stream.ReadInt(4);
+            chunkLength = (uint)stream.ReadInt(4);
         }
         catch (FileFormatException e)
         {

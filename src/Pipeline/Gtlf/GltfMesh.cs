@@ -2,7 +2,6 @@ using System.Text.Json.Serialization;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Graphics.Meshes;
 using Lycoris.Graphics.Rendering;
-using Lycoris.Hierarchical;
 
 namespace Lycoris.Pipeline.Gtlf;
 

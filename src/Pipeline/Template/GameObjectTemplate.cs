@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Lycoris.Core;
 using Lycoris.Core.Object;
+using Lycoris.Core.Object.Attributes;
 using Microsoft.Xna.Framework;
 
 namespace Lycoris.Pipeline.Template;

@@ -1,4 +1,3 @@
-using Lycoris.Graphics.Lights;
 using Lycoris.Graphics.Shader;
 
 using Microsoft.Xna.Framework;

@@ -1,0 +1,21 @@
+using System.Runtime.CompilerServices;
+
+namespace Lycoris.Logging;
+
+/// <summary>
+/// Gives the logger of the calling source file, one per file.
+/// </summary>
+public static class LoggerFactory
+{
+    private static readonly Dictionary<string, Logger> loggers = new();
+
+    public static Logger GetLogger([CallerFilePath] string source = "")
+    {
+        var name = Path.GetFileNameWithoutExtension(source.Replace('\\', '/'));
+        lock (loggers)
+        {
+            if (!loggers.TryGetValue(name, out var logger)) loggers[name] = logger = new Logger(name);
+            return logger;
+        }
+    }
+}
