@@ -42,7 +42,8 @@ public class Camera : Component, Graphics.Rendering.IRenderSpan, Graphics.Render
     {
         aspectRatio = Engine.Graphics.Device.Viewport.AspectRatio;
         ProjectionMatrix = CreateProjectionMatrix();
-        // ViewMatrix stays Identity until the transform first raises OnChange.
+        // The view is built from the transform now and rebuilt whenever it raises OnChange.
+        RecalculateMatrices();
         GameObject.Transform.OnChange += RecalculateMatrices;
     }
 

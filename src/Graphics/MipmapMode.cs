@@ -8,5 +8,6 @@ public enum MipmapMode
     None,
     GenerateLevels,
     GenerateMipmaps,
-    GenerateMipmapsIgnoreExisting
+    GenerateMipmapsIgnoreExisting,
+    Present = GenerateMipmaps
 }

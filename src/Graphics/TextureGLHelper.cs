@@ -88,12 +88,15 @@ internal class TextureGLHelper
 
 	public void BindThen(Action glAction)
 	{
+		var previous = LyGLGraphics.GetBoundTexture(textureTarget.ToTextureType());
 		Bind();
 		guaranteeBound = true;
 		glAction();
 		// Not restored if glAction throws, leaving later calls to assume a binding that may have
 		// changed.
 		guaranteeBound = false;
+		// MonoGame tracks what it bound, so its binding is put back.
+		LyGLApi.BindTexture(textureTarget, previous);
 	}
 
 	public void SetParam(TextureParameterName paramName, int value)

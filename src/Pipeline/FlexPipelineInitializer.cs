@@ -47,7 +47,6 @@ internal class FlexPipelineInitializer : PipelineInitializer
     }
 
     public override T Next<T>(string key)
-        where T : class
     {
         var entry = entries[entryIndex];
         if (key == null || entry.Key == key)

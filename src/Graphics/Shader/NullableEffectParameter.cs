@@ -18,6 +18,8 @@ public class NullableEffectParameter(GLShader.Parameter parameter) : GLShader.Pa
     /// </summary>
     private readonly bool isNull = !parameter;
 
+    protected internal override Microsoft.Xna.Framework.Graphics.EffectParameter? Target => parameter?.Target;
+
     /// <summary>
     /// Every SetValue overload does nothing when the wrapped parameter is missing, and only setters
     /// are guarded; getters fall through to the base.

@@ -23,9 +23,9 @@ namespace Lycoris.Graphics.Text
             for (int i = 0; i < Glyphs.Length; ++i)
             {
                 var glyph = Glyphs[i];
-                Texture = glyph.Texture;
                 if (!glyph.IsLineBreak)
                 {
+                    Texture = glyph.Texture;
                     TextureScaling = GlyphSpan.ArtificialScaling;
                     DrawTexture(x + glyph.XOffset, y + glyph.YOffset, glyph.Color);
                     x += glyph.HorizontalAdvance + Glyphs.Spacing;
