@@ -4,11 +4,15 @@ using Lycoris.Graphics;
 using Lycoris.Graphics.Animate;
 using Lycoris.Graphics.Geometry;
 using Lycoris.Graphics.Rendering;
+using Lycoris.Graphics.Shader;
 using Lycoris.Graphics.Text;
+using Lycoris.Pipeline;
+using Lycoris.Pipeline.Gtlf;
 using Lycoris.Test;
 using Microsoft.Xna.Framework;
 
-// The library's example: a free camera looking at an animated sprite, a rectangle and a text.
+// The library's example: a free camera looking at an animated sprite, a rectangle, a text, an OBJ
+// model and a glTF model.
 using var engine = new Engine(() =>
 {
     GameObject.Create<FreeCamera>().Transform.Position = new Vector3(0, 0, 80);
@@ -31,6 +35,23 @@ using var engine = new Engine(() =>
     text.Transform.Position = new Vector3(-30, 25, 0);
     text.TextColor = Color.White;
     text.Value = "Lycoris\nexample";
+
+    var cube = GameObject.Create<ModelObject>();
+    cube.Transform.Position = new Vector3(45, 22, 0);
+    cube.Transform.Scale = new Vector3(8);
+    cube.Transform.Rotation = new Vector3(45, 30, 0);
+    cube.Renderer!.Shader = new BeShader();
+    cube.Object3D = ObjFile.FromStream(new MemoryStream(Resources.LoadBytes("cube.obj"))).ReadToObject();
+
+    // The BSDF shader's light starts white at the origin with a full white ambient; this lights the
+    // model from the front and dims the ambient.
+    var scene = GameObject.Create<ModelObject>();
+    scene.Transform.Position = new Vector3(45, -32, 0);
+    scene.Transform.Scale = new Vector3(5);
+    var bsdf = (BSDFShader)scene.Renderer!.Shader;
+    bsdf.PrimaryLight.Position = new Vector3(20, 0, 60);
+    bsdf.AmbientLight.Intensity = 0.3f;
+    scene.Object3D = GltfFile.FromStream(new MemoryStream(Resources.LoadBytes("scene.glb"))).ReadToObject();
 });
 engine.Run();
 

@@ -96,7 +96,7 @@ public class Attributes
         // untyped writes.
         if (!key.KeyType.IsInstanceOfType(value))
         {
-            throw new ArgumentException($"Value must be of type {key.KeyType.Name}, instead was ${value.GetType()}");
+            throw new ArgumentException($"Value must be of type {key.KeyType.Name}, instead was {value?.GetType()}");
         }
         if (data.TryGetValue(key, out var existing))
         {

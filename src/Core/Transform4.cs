@@ -102,8 +102,6 @@ public class Transform4 : Transform
 
     protected override Matrix CalculateRotationMatrix()
     {
-        // The matrix is built from the world Euler angles, so the quaternion is converted to Euler
-        // before use.
-        return MatrixHelper.CreateRotationMatrix(WorldRotation);
+        return Matrix.CreateFromQuaternion(WQRotation);
     }
 }

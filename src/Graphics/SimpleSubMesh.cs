@@ -34,7 +34,7 @@ public class SimpleSubMesh : ISubMesh
 		// Set directly rather than through SetTopology; PrimitiveType already starts as
 		// TriangleList to match.
 		topologyType = TopologyType.TriangleList;
-		BufferType = BufferType.ElementArrayBuffer;
+		BufferType = indices is null ? BufferType.ArrayBuffer : BufferType.ElementArrayBuffer;
 	}
 
 	public string Name { get; set; }

@@ -13,6 +13,7 @@ namespace Lycoris.Pipeline;
 public class ResourceStream : Stream
 {
     private Stream innerStream;
+    private bool lineEnded;
 
     public ResourceStream(Stream stream)
     {
@@ -65,8 +66,11 @@ public class ResourceStream : Stream
         // Stream.ReadByte reads one byte through Read, so the inner stream's position advances the
         // same as a direct read.
         int b = base.ReadByte();
-        if (b == '\n')
+        // A '\n' is counted once the byte after it is read, so Lines + 1 is the line of the last
+        // byte read, even when that byte is the newline ending the line.
+        if (lineEnded)
             this.Lines++;
+        lineEnded = b == '\n';
 
         return b;
     }

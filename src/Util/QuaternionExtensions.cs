@@ -24,10 +24,10 @@ public static class QuaternionExtensions
 
         var (x, y, z, w) = quaternion;
 
-        float rotationX = (float)Math.Atan2(2.0f * (w * y + x * z), 1.0f - 2.0f * (y * y + x * x));
+        float rotationY = (float)Math.Atan2(2.0f * (w * y + x * z), 1.0f - 2.0f * (y * y + x * x));
         // Asin needs its argument in [-1, 1]; rounding near gimbal lock can push it out and yield
         // NaN.
-        float rotationY = (float)Math.Asin(2.0f * (w * x - y * z));
+        float rotationX = (float)Math.Asin(2.0f * (w * x - y * z));
         float rotationZ = (float)Math.Atan2(2.0f * (w * z + x * y), 1.0f - 2.0f * (z * z + x * x));
 
         // Results are in degrees, matching CreateRotationMatrix's input.

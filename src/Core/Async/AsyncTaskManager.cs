@@ -60,13 +60,13 @@ public class AsyncTaskManager : MainThreadHook, IAsyncTaskManager
         while(copy.TryDequeue(out LimitedTask? task))
         {
             Task genericTask = task.GenericTask;
-            // Cancelled and completed tasks leave the queue for good.
+            // Cancelled and completed tasks leave the queue for good; a faulted one throws here.
             if (genericTask.IsCanceled) continue;
-            if (genericTask.IsCompleted) continue;
             if (genericTask.IsFaulted)
             {
                 throw genericTask.Exception!;
             }
+            if (genericTask.IsCompleted) continue;
 
             if (task.Resolver.ShouldResolve(completionStep))
             {

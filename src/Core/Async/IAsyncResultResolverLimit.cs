@@ -21,11 +21,11 @@ public interface IAsyncResultResolverLimit
         /// <summary>
         /// Each read of IsPastLimit also counts one step.
         /// </summary>
-        public bool IsPastLimit => stepCount++ < maxStepCount;
+        public bool IsPastLimit => stepCount++ >= maxStepCount;
         /// <summary>
         /// Poll reads the count without advancing it.
         /// </summary>
-        public bool Poll => stepCount < maxStepCount;
+        public bool Poll => stepCount >= maxStepCount;
     }
 
     public class Timeout : IAsyncResultResolverLimit

@@ -41,10 +41,9 @@ public class LimitedTask
 public class LimitedTask<T>(Task<T> task, AsyncResultResolver resolver) : LimitedTask(task, resolver)
 {
     public readonly Task<T> Task = task;
-    private T result;
 
     /// <summary>
-    /// Blocks on first call. A non-null result is cached for later calls.
+    /// Blocks until the task ends; the task keeps its result for later calls.
     /// </summary>
-    public T Get() => result ??= AsyncTaskManager.Get(Task);
+    public T Get() => AsyncTaskManager.Get(Task);
 }

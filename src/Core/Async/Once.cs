@@ -24,9 +24,9 @@ public class Once
         }
 
         /// <summary>
-        /// A stored null Value still falls through to a blocking eagerHandler call.
+        /// Blocks on the task until a value is present.
         /// </summary>
-        public override T Get() => Value ?? eagerHandler();
+        public override T Get() => IsPresent ? Value : eagerHandler();
     }
 }
 

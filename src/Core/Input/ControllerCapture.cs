@@ -27,7 +27,7 @@ public class ControllerCapture
     /// <summary>
     /// Buttons map to 0 or 1 and triggers to their pull amount. Stick directions return a signed
     /// axis value: stick X of 0.4 gives Right 0.4 and Left -0.4, and negative values count as
-    /// released. Unknown buttons throw.
+    /// released. MonoGame's stick Y is positive up. Unknown buttons throw.
     /// </summary>
     public float ValueOf(ControllerButton button)
         => button switch
@@ -52,12 +52,12 @@ public class ControllerCapture
             ControllerButton.LStickButton => state.Buttons.LeftStick == ButtonState.Pressed ? 1f : 0f,
             ControllerButton.RStickButton => state.Buttons.RightStick == ButtonState.Pressed ? 1f : 0f,
 
-            ControllerButton.LeftStickUp => LeftStick.Y * -1,
-            ControllerButton.LeftStickDown => LeftStick.Y,
+            ControllerButton.LeftStickUp => LeftStick.Y,
+            ControllerButton.LeftStickDown => LeftStick.Y * -1,
             ControllerButton.LeftStickLeft => LeftStick.X * -1,
             ControllerButton.LeftStickRight => LeftStick.X,
-            ControllerButton.RightStickUp => RightStick.Y * -1,
-            ControllerButton.RightStickDown => RightStick.Y,
+            ControllerButton.RightStickUp => RightStick.Y,
+            ControllerButton.RightStickDown => RightStick.Y * -1,
             ControllerButton.RightStickLeft => RightStick.X * -1,
             ControllerButton.RightStickRight => RightStick.X,
             

@@ -194,8 +194,8 @@ public class Objects
         gameObject.LifecycleAtLeast(Lifecycle.Loaded | Lifecycle.Active | Lifecycle.Initialized, o => OnObjectEnabled?.Invoke(o));
 
         // Children are never queued on their own. Update reaches them through their root's
-        // hierarchy.
-        if (!gameObject.Flags.HasFlag(ObjectFlags.Child))
+        // hierarchy. A root disabled and enabled again before Update is still queued.
+        if (!gameObject.Flags.HasFlag(ObjectFlags.Child) && !gameObjects.Contains(gameObject))
             gameObjects.Enqueue(gameObject);
         
         return true;
@@ -222,11 +222,11 @@ public class Objects
                 component.OnDisable();
             }
 
-            gameObject.Lifecycle &= ~Lifecycle.Active;
-
             o.OnDisable();
             OnObjectDisabled?.Invoke(o);
         });
+        // Cleared only after the walk, which visits children only while their parent is active.
+        gameObject.Lifecycle &= ~Lifecycle.Active;
         gameObject.Lifecycle |= Lifecycle.Disabled;
     }
 

@@ -185,7 +185,7 @@ public class BSDFMaterial(
 
         // Render state is reset on every draw so that state from the previous draw does not leak
         // into this one.
-        Frame.Props.Set(RasterizerState.CullCounterClockwise).SetAll(DefaultProps);
+        Frame.Props.Set(RasterizerState.CullClockwise).SetAll(DefaultProps);
         
         switch (AlphaMode)
         {

@@ -86,8 +86,10 @@ public class SimpleMaterial(string? name = null) : IMaterial
         shader.SpecularPower = SpecularExponent;
         shader.EmissiveColor = EmissiveColor;
         shader.Alpha = opacity;
-        shader.TextureEnabled = true;
         shader.BaseTexture = Texture;
+        // Set after the texture, whose setter turns texturing on, so a material without map_Kd
+        // shows its plain colours.
+        shader.TextureEnabled = Texture != null;
 
 
         // 0 turns lighting off, 1 enables lighting without the first directional light, 2 adds a

@@ -62,6 +62,10 @@ public class ComplexSubMesh : ISubMesh
         var mesh = new ComplexSubMesh(Primitives, IndexBuffer?.GetData<uint>()) {
             Name = Name,
             Hidden = Hidden,
+            Material = Material,
+            TopologyType = TopologyType,
+            includesNormals = includesNormals,
+            includesTangents = includesTangents,
             VertexBuffers = new VBO[VertexBuffers.Length]
         };
 
@@ -121,6 +125,11 @@ public class ComplexSubMesh : ISubMesh
     }
 
     public void AddBuffer(Vector2[] data, VertexBufferType vertexBufferType, int index)
+    {
+        AddBuffer(data, vertexBufferType.Declaration(index));
+    }
+
+    public void AddBuffer(Color[] data, VertexBufferType vertexBufferType, int index)
     {
         AddBuffer(data, vertexBufferType.Declaration(index));
     }

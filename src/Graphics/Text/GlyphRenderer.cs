@@ -33,10 +33,9 @@ namespace Lycoris.Graphics.Text
                 }
                 else
                 {
-                    // y decreases, so each new line is drawn lower in a y-up space. An empty line
-                    // adds only LineSpacing, because fullHeight was reset after the previous
-                    // break.
-                    y -= Glyphs.LineSpacing + fullHeight;
+                    // y decreases, so each new line is drawn lower in a y-up space. The break's own
+                    // height keeps an empty line from collapsing.
+                    y -= Glyphs.LineSpacing + Math.Max(fullHeight, glyph.FullHeight);
                     x = 0;
                     fullHeight = 0;
                 }

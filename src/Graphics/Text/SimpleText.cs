@@ -63,6 +63,8 @@ public class SimpleText : GameObject
             this.fontFace.OnSizeChange -= HandleFontSizeChange;
         this.fontFace = fontFace;
         this.fontFace.OnSizeChange += HandleFontSizeChange;
+        // Re-renders the current text in the new face.
+        HandleFontSizeChange(fontFace, 0, 0);
     }
 
     public void SetGlyphColor(int glyphIndex, Color color)

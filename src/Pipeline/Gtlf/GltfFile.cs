@@ -92,8 +92,8 @@ public class GltfFile
             current.Name = node.Name;
 
             Mesh? parent = node.parent;
-            // The child's translation is scaled by the parent's scale; e.g. a parent scale of 2
-            // turns a translation of (1,0,0) into (2,0,0).
+            // The child's translation is scaled by the parent's scale, then turned by its rotation;
+            // e.g. a parent scale of 2 turns a translation of (1,0,0) into (2,0,0).
             Vector3 scaleFactor = parent?.Scale ?? Vector3.One;
             if (parent != null)
             {
@@ -113,8 +113,8 @@ public class GltfFile
                 // ignored.
                 if (node.Matrix != null)
                 {
-                    Matrix matrix = MatrixHelper.FromFloats(node.Matrix);
-                    // calculate transformation
+                    Matrix matrix = MatrixHelper.FromFloats(node.Matrix, false);
+                    // glTF lists the matrix column by column, which is MonoGame's row order.
                     matrix.Decompose(out scale, out rotation, out translation);
                 }
                 else
@@ -127,7 +127,7 @@ public class GltfFile
                         scale = VectorHelper.Vector3FromFloats(node.Scale);
                 }
 
-                current.Translation += translation * scaleFactor;
+                current.Translation += Vector3.Transform(translation * scaleFactor, current.Rotation);
                 // Rotations are combined by quaternion multiplication, parent rotation first.
                 current.Rotation *= rotation;
                 current.Scale *= scale;
@@ -186,7 +186,7 @@ public class GltfFile
                         // attribute throws.
                         if (attribute.StartsWith("COLOR_"))
                         {
-                            subMesh.AddBuffer(json.Accessors[accessor].ToVec2Array(json), VertexBufferType.Color, int.Parse(attribute.Replace("COLOR_", string.Empty)));
+                            subMesh.AddBuffer(json.Accessors[accessor].ToColorArray(json), VertexBufferType.Color, int.Parse(attribute.Replace("COLOR_", string.Empty)));
                         }
                         else
                         {
@@ -266,7 +266,14 @@ public class GltfFile
         {
             byte[] data = new byte[length];
             stream.ReadAtLeast(data, length);
-            Json = JsonSerializer.Deserialize<GltfJsonFragment>(data)!;
+            try
+            {
+                Json = JsonSerializer.Deserialize<GltfJsonFragment>(data)!;
+            }
+            catch (JsonException e)
+            {
+                throw new FileFormatException("Invalid JSON chunk", e);
+            }
         }
     }
     

@@ -240,10 +240,10 @@ public class GtlfMaterial
     var material = new BSDFMaterial
     {
       Name = Name,
-      BaseColor = PbrMetallicRoughness!.BaseColorFactor.Vector4FromFloats(),
+      BaseColor = PbrMetallicRoughness!.BaseColorFactor?.Vector4FromFloats() ?? Vector4.One,
       RoughnessFactor = PbrMetallicRoughness.RoughnessFactor,
       MetallicFactor = PbrMetallicRoughness.MetallicFactor,
-      EmissiveFactor = EmissiveFactor.Vector3FromFloats(),
+      EmissiveFactor = EmissiveFactor?.Vector3FromFloats() ?? Vector3.Zero,
       AlphaMode = alphaMode,
       AlphaCutoff = AlphaCutoff,
       DoubleSided = DoubleSided,

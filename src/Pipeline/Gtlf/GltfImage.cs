@@ -30,15 +30,16 @@ public class GltfImage
     public dynamic? Extras { get; set; }
 
     /// <summary>
-    /// Textures with a URI load through the resource loader on a task; embedded ones are read from
-    /// their buffer view.
+    /// Textures with a URI load through the resource loader; embedded ones are read from their buffer
+    /// view. Both are created at once, because the caller reads the result at once: waiting here on a
+    /// task that creates a texture would block the main thread that must create it.
     /// </summary>
     public Once<TextureS> ToTexture(GltfJsonFragment json, int id, TextureSampler sampler)
     {
         Console.WriteLine($"Loading texture (Name={Name}, URI={URI}, ID={id})");
         if (URI != null)
         {
-            return TaskManager.SubmitSubscribable(() => Resources.LoadTextureS(URI)).ToOnce();
+            return Once.New(Resources.LoadTextureS(URI));
         }
         if (BufferView == null)
         {
