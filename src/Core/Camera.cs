@@ -78,12 +78,12 @@ public class Camera : Component, Graphics.Rendering.IRenderSpan, Graphics.Render
         var nearPoint = new Vector3(position, viewport.MinDepth);
         var farPoint = new Vector3(position, viewport.MaxDepth);
         // Unprojects the near and far depth through the current camera's matrices to get a
-        // direction. The ray starts at this camera's own Transform.Position.
+        // direction. The ray starts at this camera's world position.
         var projection = Engine.Cameras.Current.ProjectionMatrix;
         var view = Engine.Cameras.Current.ViewMatrix;
         var world = viewport.Unproject(nearPoint, projection, view, Matrix.Identity);
         var direction = Vector3.Normalize(viewport.Unproject(farPoint, projection, view, Matrix.Identity) - world);
-        return new Ray(Transform.Position, direction);
+        return new Ray(Position, direction);
     }
 
     public Vector2 ScreenPointToWorld(Vector2 position)
@@ -92,7 +92,7 @@ public class Camera : Component, Graphics.Rendering.IRenderSpan, Graphics.Render
         var point = new Vector3(position, 0);
         var projection = Engine.Cameras.Current.ProjectionMatrix;
         var view = Engine.Cameras.Current.ViewMatrix;
-        var vector = viewport.Unproject(point, projection, view, Transform.World);
+        var vector = viewport.Unproject(point, projection, view, Matrix.Identity);
         return new Vector2(vector.X, vector.Y);
     }
 

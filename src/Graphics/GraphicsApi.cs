@@ -96,12 +96,12 @@ public abstract class GraphicsApi
 	public VertexPositionColorTexture[] CreateVertices(Vector2[] vertices2D, Texture2D texture, Color color,
 		bool updateBuffer = false)
 	{
-		// UVs divide the vertex position by the texture size, so a vertex at (32, 16) on a 64x64
-		// texture gets UV (0.5, 0.25).
+		// UVs divide the vertex position by the texture size, with V counted down from the top row
+		// as Y points up, so a vertex at (32, 16) on a 64x64 texture gets UV (0.5, 0.75).
 		var vertices = vertices2D
 			.Select(vertex =>
 				new VertexPositionColorTexture(vertex.ToVector3(), color,
-					new Vector2(vertex.X / texture.Width, vertex.Y / texture.Height)))
+					new Vector2(vertex.X / texture.Width, 1 - vertex.Y / texture.Height)))
 			.ToArray();
 		// With updateBuffer, a new write-only buffer is made and bound to the device on each call.
 		if (!updateBuffer)

@@ -8,7 +8,7 @@ namespace Lycoris.Graphics.Animate;
 internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : IKeyFrame
 {
     private int frameIndex;
-    private float accumulativeTime;
+    private float accumulativeTime = animation.KeyFrames.Select(k => k.Duration).FirstOrDefault();
     private readonly List<T> keyframes = animation.KeyFrames;
 
     public Animation<T> Animation { get; } = animation;
@@ -79,7 +79,7 @@ internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : I
         }
         
         // Once set, this stays true until Reset.
-        FinishedOnce = Finished || !(frameIndex + 1 < keyframes.Count);
+        FinishedOnce = Finished || accumulativeTime <= 0;
         return keyframes[frameIndex];
     }
 }

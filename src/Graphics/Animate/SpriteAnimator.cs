@@ -122,7 +122,7 @@ public class SpriteAnimator : Component
             return;
         }
         
-        if (animationSpan is null || animationSpan.Finished || CurrentAnimation is null)
+        if (animationSpan is null || (animationSpan.Finished && animationSpan.Animation == CurrentAnimation) || CurrentAnimation is null)
         {
             spriteRenderer.OverrideSprite = null;
             return;

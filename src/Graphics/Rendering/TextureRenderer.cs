@@ -174,7 +174,8 @@ public class TextureRenderer : AbstractRenderer
 
         if (Billboard)
         {
-            Shader.World = Matrix.CreateBillboard(GameObject.Transform.WorldPosition
+            // CreateBillboard turns the quad's back to the camera; the half turn shows its front.
+            Shader.World = Matrix.CreateRotationY(MathHelper.Pi) * Matrix.CreateBillboard(GameObject.Transform.WorldPosition
                 , cameraTransform.WorldPosition, cameraTransform.World.Up, cameraTransform.World.Forward);
         }
         else if (DrawType != DrawType.UI)
@@ -201,14 +202,6 @@ public class TextureRenderer : AbstractRenderer
     {
         if (Texture == null) return;
 
-        // In UI mode the object's world position is added directly, because the view is identity.
-        if (DrawType == DrawType.UI)
-        {
-            var worldPosition = GameObject.Transform.WorldPosition;
-            posX += worldPosition.X;
-            posY += worldPosition.Y;
-        }
-        
         IsDirty |= posX != lastPositionX;
         IsDirty |= posY != lastPositionY;
         // Any explicit colour that differs from the stored Color rebuilds the vertices every draw,
@@ -275,8 +268,8 @@ public class TextureRenderer : AbstractRenderer
             var (maskX, maskY, maskWidth, maskHeight, _, allowStretching, _) = mask;
 
             // A masked quad is centred on its own size, so the position passed in is discarded.
-            posX = -(maskWidth / 2.0f);
-            posY = -(maskHeight / 2.0f);
+            posX = -((allowStretching ? width : maskWidth) / 2.0f);
+            posY = -((allowStretching ? height : maskHeight) / 2.0f);
 
             // For example, a mask at X 16, width 16, on a 64-wide texture gives U from 0.25 to
             // 0.5.
