@@ -2,7 +2,6 @@ using System.Text.Json.Serialization;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Core;
 using Lycoris.Core.Async;
-using static Lycoris.Core.Engine;
 using Lycoris.Core.Exception;
 using Lycoris.Graphics;
 using Microsoft.Xna.Framework.Graphics;
