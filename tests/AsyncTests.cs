@@ -22,10 +22,10 @@ public class AsyncTests(EngineFixture fixture)
     [Fact]
     public void ResultsResolveBeforeTheNextUpdateAsTheResolverSays()
     {
-        var (resolved, unresolved) = fixture.Run(() =>
+        var (resolved, unresolved, forced, chained) = fixture.Run(() =>
         {
             var o = GameObject.Create<GameObject>();
-            return (o.AddComponent<Watcher>(), o.AddComponent<Watcher>());
+            return (o.AddComponent<Watcher>(), o.AddComponent<Watcher>(), o.AddComponent<Watcher>(), o.AddComponent<Watcher>());
         });
         fixture.Frames(2);
         var gate = new ManualResetEventSlim();
@@ -33,11 +33,16 @@ public class AsyncTests(EngineFixture fixture)
         {
             resolved.Task = Engine.TaskManager.Submit(() => { Thread.Sleep(100); return 1; }, AsyncResultResolver.BeforeNextUpdate);
             unresolved.Task = Engine.TaskManager.Submit(() => gate.Wait());
+            forced.Task = Engine.TaskManager.Submit(new Task(() => { }));
+            forced.Task.ResolveNext();
+            chained.Task = Engine.TaskManager.SubmitSubscribable(() => { Thread.Sleep(300); return 1; })
+                .Then(AsyncResultResolver.BeforeNextUpdate, value => value + 1);
         });
         fixture.Frames(1);
         gate.Set();
 
-        Assert.Equal((true, false), fixture.Run(() => (resolved.CompletedAtUpdate, unresolved.CompletedAtUpdate)));
+        Assert.Equal((true, false, true, true), fixture.Run(() =>
+            (resolved.CompletedAtUpdate, unresolved.CompletedAtUpdate, forced.CompletedAtUpdate, chained.CompletedAtUpdate)));
         Assert.Equal(1, ((LimitedTask<int>)resolved.Task).Get());
         fixture.Run(() => GameObject.Destroy(resolved.GameObject));
     }

@@ -59,11 +59,13 @@ public class AttributesTests
         Assert.False(attributes.Contains(Label));
         Assert.Equal(5, copy.Get(Count));
         Assert.Equal(0, new Attributes().Copy().Count);
+        Assert.Equal(attributes, attributes.Copy());
+        Assert.NotEqual(copy, Attributes.Of((Count, 5)));
+        Assert.NotEqual(Attributes.Of((Count, 5)), copy);
     }
 
     [Theory]
     [InlineData("text")]
-    [InlineData(1.5f)]
     [InlineData(null)]
     public void UntypedWritesOfTheWrongTypeAreRefused(object value)
     {

@@ -78,23 +78,54 @@ public class ObjectsTests(EngineFixture fixture)
     public void LifecycleCallsArriveInTheDocumentedOrder()
     {
         fixture.Run(Log.Clear);
-        var actor = fixture.Run(() => CreateActor("life"));
+        var (actor, child, holder) = fixture.Run(() =>
+        {
+            var a = CreateActor("life");
+            var h = GameObject.Create<Holder>();
+            h.Child.Name = "auto";
+            var c = a.Instantiate<Actor>();
+            c.Name = "made";
+            return (a, c, h);
+        });
         fixture.Frames(4);
         fixture.Run(() => GameObject.Disable(actor));
         fixture.Frames(2);
         fixture.Run(() => GameObject.Enable(actor));
         fixture.Frames(2);
+        fixture.Run(() => GameObject.Destroy(child));
+        fixture.Frames(2);
+        Assert.DoesNotContain(child, actor.GetChildren());
         fixture.Run(() => GameObject.Destroy(actor));
+        fixture.Run(() => GameObject.Destroy(holder));
         fixture.Frames(2);
 
         var log = fixture.Run(() => Entries("life"));
         Assert.True(log.IndexOf("life.Update") < log.IndexOf("life.FixedUpdate"));
-        Assert.Equal([
-            "life:Initialize", "life.Awake", "life.OnEnable", "life:OnEnable", "life.Start", "run",
-            "life.OnDisable", "life:OnDisable", "life.OnEnable", "life:OnEnable", "run",
-            "life.OnDisable", "life.OnDestroy", "life:OnDisable", "life:OnDestroy"
-        ], fixture.Run(() => Calls("life")));
+        List<string> Expected(string n) => [
+            $"{n}:Initialize", $"{n}.Awake", $"{n}.OnEnable", $"{n}:OnEnable", $"{n}.Start", "run",
+            $"{n}.OnDisable", $"{n}:OnDisable", $"{n}.OnEnable", $"{n}:OnEnable", "run",
+            $"{n}.OnDisable", $"{n}.OnDestroy", $"{n}:OnDisable", $"{n}:OnDestroy"
+        ];
+        Assert.Equal(Expected("life"), fixture.Run(() => Calls("life")));
+        Assert.Equal(Expected("made"), fixture.Run(() => Calls("made")));
+        Assert.Equal(Expected("auto").Where((_, i) => i is < 6 or > 10), fixture.Run(() => Calls("auto")));
         Assert.Equal(State.Destroyed, actor.State);
+    }
+
+    private class Finder : GameObject
+    {
+        internal int Seen;
+        public override void Update() => Seen = Engine.Objects.Find<Finder>() == null ? 0 : Engine.Objects.FindAll().OfType<Finder>().Count();
+    }
+
+    [Fact]
+    public void FindSeesEveryRootFromInsideAnUpdate()
+    {
+        var finders = fixture.Run(() => new[] { GameObject.Create<Finder>(), GameObject.Create<Finder>() });
+        fixture.Frames(2);
+
+        Assert.Equal([2, 2], fixture.Run(() => finders.Select(f => f.Seen).ToArray()));
+        fixture.Run(() => Array.ForEach(finders, GameObject.Destroy));
     }
 
     [Fact]
@@ -141,9 +172,10 @@ public class ObjectsTests(EngineFixture fixture)
             return h;
         });
         fixture.Frames(2);
-        var (late, starts) = fixture.Run(() => (holder.AddComponent<Recorder>(), Log.Count(l => l == "holder.Start")));
+        var (late, starts, added) = fixture.Run(() => (holder.AddComponent<Recorder>(), Log.Count(l => l == "holder.Start"), Log.TakeLast(3).ToList()));
 
         Assert.Equal(2, starts);
+        Assert.Equal(["holder.Awake", "holder.OnEnable", "holder.Start"], added);
         Assert.True(late.Flags.HasFlag(ComponentFlags.LateCreated));
         Assert.Same(holder, holder.Child.Parent);
         Assert.Same(holder.Transform, holder.Child.Transform.Parent);
@@ -217,15 +249,16 @@ public class ObjectsTests(EngineFixture fixture)
             var before = (metrics.CreatedTotalCount, metrics.UpdatedRecentlyCount);
             var root = CreateActor("counted");
             root.Instantiate<Actor>();
+            root.Instantiate<Actor>();
             return (metrics.CreatedTotalCount - before.CreatedTotalCount, metrics.CreatedRecentlyCount, before.UpdatedRecentlyCount);
         });
-        Assert.Equal(2ul, created);
-        Assert.Equal(2u, recently);
+        Assert.Equal(3ul, created);
+        Assert.Equal(3u, recently);
 
         fixture.Frames(2);
         var root = fixture.Run(() => Engine.Objects.FindAll<Actor>().Single(a => a.Name == "counted"));
         Assert.Equal(0u, fixture.Run(() => metrics.CreatedRecentlyCount));
-        Assert.Equal(updatedBefore + 2, fixture.Run(() => metrics.UpdatedRecentlyCount));
+        Assert.Equal(updatedBefore + 3, fixture.Run(() => metrics.UpdatedRecentlyCount));
 
         var inactive = fixture.Run(() =>
         {
@@ -236,6 +269,13 @@ public class ObjectsTests(EngineFixture fixture)
         Assert.Equal(inactive + 1, fixture.Run(() => metrics.SetInactiveTotalCount));
         fixture.Run(() => GameObject.Enable(root));
         fixture.Frames(1);
+        var destroyedChild = fixture.Run(() =>
+        {
+            GameObject.Destroy(root.GetChildren().First());
+            return metrics.DestroyedTotalCount;
+        });
+        fixture.Frames(1);
+        Assert.Equal(destroyedChild + 1, fixture.Run(() => metrics.DestroyedTotalCount));
         var destroyed = fixture.Run(() =>
         {
             GameObject.Destroy(root);

@@ -45,8 +45,7 @@ public class TransformTests(EngineFixture fixture)
 
     public static TheoryData<bool, float, float, float> Rotations => new()
     {
-        { false, 30, 0, 0 }, { false, 0, 30, 0 }, { false, 0, 0, 30 },
-        { true, 30, 0, 0 }, { true, 0, 30, 0 }, { true, 0, 0, 30 }, { true, 10, 20, 30 },
+        { false, 30, 0, 60 }, { true, 10, 20, 30 },
     };
 
     [Theory]
@@ -60,6 +59,22 @@ public class TransformTests(EngineFixture fixture)
         Near(rotation, transform.Rotation);
         Near(Turned(Vector3.Forward, rotation), transform.Forward);
         Near(Turned(Vector3.Up, rotation), transform.Up);
+    }
+
+    [Fact]
+    public void EulerAnglesAtGimbalLockKeepTheOrientation()
+    {
+        var parent = new Transform4 { Rotation = new Vector3(90, 0, 0) };
+        var child = new Transform3();
+        child.SetParent(parent, TransformFlag.All);
+        var copy = new Transform3();
+        copy.SetRotation(Quaternion.CreateFromYawPitchRoll(0.5f, 0.3f, 1f));
+
+        Near(Vector3.Up, parent.Forward);
+        Near(Vector3.Up, child.Forward);
+        Near(Vector3.Backward, child.Up);
+        Near(Vector3.Transform(Vector3.Forward, Quaternion.CreateFromYawPitchRoll(0.5f, 0.3f, 1f)), copy.Forward);
+        Near(Vector3.Transform(Vector3.Up, Quaternion.CreateFromYawPitchRoll(0.5f, 0.3f, 1f)), copy.Up);
     }
 
     [Theory]

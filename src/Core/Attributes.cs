@@ -146,7 +146,7 @@ public class Attributes
 
     public override bool Equals(object obj)
     {
-        if (obj is not Attributes other)
+        if (obj is not Attributes other || other.Count != Count)
             return false;
 
         foreach (var (key, value) in other.data)

@@ -36,5 +36,12 @@ public class Transform3 : Transform
 
     public override void SetRotation(Quaternion newRotation) => SetRotation(newRotation.ToEulerAngles());
 
-    protected override Matrix CalculateRotationMatrix() => MatrixHelper.CreateRotationMatrix(WorldRotation);
+    /// <summary>
+    /// Yaw, pitch and roll, in the order Transform4 and ToEulerAngles use.
+    /// </summary>
+    protected override Matrix CalculateRotationMatrix()
+    {
+        var radians = WorldRotation.ToRadians();
+        return Matrix.CreateFromYawPitchRoll(radians.Y, radians.X, radians.Z);
+    }
 }

@@ -25,12 +25,11 @@ public static class QuaternionExtensions
         var (x, y, z, w) = quaternion;
 
         float rotationY = (float)Math.Atan2(2.0f * (w * y + x * z), 1.0f - 2.0f * (y * y + x * x));
-        // Asin needs its argument in [-1, 1]; rounding near gimbal lock can push it out and yield
-        // NaN.
-        float rotationX = (float)Math.Asin(2.0f * (w * x - y * z));
+        // Clamped, as rounding near gimbal lock can push Asin's argument out of [-1, 1].
+        float rotationX = (float)Math.Asin(Math.Clamp(2.0f * (w * x - y * z), -1.0f, 1.0f));
         float rotationZ = (float)Math.Atan2(2.0f * (w * z + x * y), 1.0f - 2.0f * (z * z + x * x));
 
-        // Results are in degrees, matching CreateRotationMatrix's input.
+        // Results are in degrees: X pitch, Y yaw and Z roll, as CreateFromYawPitchRoll takes them.
         return new Vector3(
             MathHelper.ToDegrees(rotationX),
             MathHelper.ToDegrees(rotationY),

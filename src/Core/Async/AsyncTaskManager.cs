@@ -68,7 +68,7 @@ public class AsyncTaskManager : MainThreadHook, IAsyncTaskManager
             }
             if (genericTask.IsCompleted) continue;
 
-            if (task.Resolver.ShouldResolve(completionStep))
+            if (task.ForceResolve || task.Resolver.ShouldResolve(completionStep))
             {
                 task.Resolve();
                 continue;

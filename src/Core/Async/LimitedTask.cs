@@ -17,7 +17,7 @@ public class LimitedTask
     /// </summary>
     public bool IsFinished => GenericTask.IsCompleted || GenericTask.IsFaulted;
     
-    private bool ForceResolve { get; set; }
+    internal bool ForceResolve { get; private set; }
 
     public void ResolveNext()
     {

@@ -47,13 +47,14 @@ public class SubscribableTask<T> : LimitedTask<T>
     }
 
     /// <summary>
-    /// The new task blocks on this task's result inside its own thread-pool work item.
+    /// The new task blocks on this task's result inside its own thread-pool work item, and is
+    /// handed to the task manager, which resolves it as the resolver says.
     /// </summary>
-    public SubscribableTask<TR> Then<TR>(AsyncResultResolver resolver, Func<T, TR> transformer) => new SubscribableTask<TR>(() =>
+    public SubscribableTask<TR> Then<TR>(AsyncResultResolver resolver, Func<T, TR> transformer) => Engine.TaskManager.SubmitTask(new SubscribableTask<TR>(() =>
     {
         T result = Get();
         return transformer(result);
-    }, resolver);
+    }, resolver));
 
     public SubscribableTask<TR> Then<TR>(Func<T, TR> transformer) => Then(AsyncResultResolver.None, transformer);
 

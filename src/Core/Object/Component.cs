@@ -104,6 +104,15 @@ public abstract class Component : LyEntity, IComponent
             return;
         }
 
+        // Awake runs only when the component first crosses into the Awake stage, before its
+        // first OnEnable. Destroying skips it.
+        if (lifecycle >= Lifecycle.Awake && lifecycle < Lifecycle.Destroyed && Lifecycle < Lifecycle.Awake)
+        {
+            Awake();
+            OnComponentAwake?.Invoke(this);
+            Lifecycle |= Lifecycle.Awake;
+        }
+
         // This sits before the early return, so an awake but inactive component still gets
         // OnEnable when no higher stage is requested.
         if (lifecycle.HasFlag(Lifecycle.Active) && Lifecycle >= Lifecycle.Awake && Lifecycle.IsActive() == false)
@@ -119,7 +128,7 @@ public abstract class Component : LyEntity, IComponent
             return;
         }
 
-        // Destroying skips Awake and Start, and runs OnDisable before OnDestroy.
+        // Destroying skips Start, and runs OnDisable before OnDestroy.
         if (lifecycle >= Lifecycle.Destroyed)
         {
             OnDisable();
@@ -128,13 +137,6 @@ public abstract class Component : LyEntity, IComponent
             OnComponentDestroyed?.Invoke(this);
             Lifecycle |= Lifecycle.Destroyed;
             return;
-        }
-
-        // Awake runs only when the component first crosses into the Awake stage.
-        if (lifecycle >= Lifecycle.Awake && Lifecycle < Lifecycle.Awake)
-        {
-            Awake();
-            OnComponentAwake?.Invoke(this);
         }
 
         // Start runs whenever the requested stage reaches Started and the current stage is below

@@ -245,6 +245,8 @@ public class GameObject : LyEntity
         return child;
     }
 
+    internal void RemoveChild(GameObject child) => children.Remove(child);
+
     /// <summary>
     /// Pushes a stage down to enabled components and children, then applies it to this object.
     /// </summary>

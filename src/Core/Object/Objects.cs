@@ -68,11 +68,12 @@ public class Objects
 
     private void InitializeGameObject(GameObject gameObject)
     {
-        gameObject.Initialize();
+        // Children created with the object are initialized with it, before any component wakes.
+        gameObject.TriggerOnHierarchy(true, o => o.Initialize());
 
         gameObject.TriggerOnHierarchy(true, o => { o.LifecycleAtLeast(Lifecycle.Initialized); });
 
-        OnObjectInitialized?.Invoke(gameObject);
+        gameObject.TriggerOnHierarchy(true, o => OnObjectInitialized?.Invoke(o));
     }
 
     public void Update()
@@ -85,35 +86,49 @@ public class Objects
         creations = [];
         while (creationQueue.TryDequeue(out var gameObject))
         {
+            globalObjects.Add(gameObject);
+            // A child whose parent is new as well is initialized and activated with that parent.
+            if (gameObject.IsLoaded || gameObject.Parent is { IsLoaded: false })
+                continue;
+
             InitializeGameObject(gameObject);
 
             gameObject.IsLoaded = true;
 
-            globalObjects.Add(gameObject);
-            // SetActive enqueues new roots into the current gameObjects queue before the swap
-            // below, so they are updated in this same Update.
+            // SetActive enqueues new roots into gameObjects before the pass below counts it, so
+            // they are updated in this same Update.
             SetActive(gameObject);
         }
 
         uint updateCount = 0, setInactiveCount = 0, deletionCount = 0;
+        // A destroyed object receives both the disabled and the destroyed hooks, in that order.
+        Action<GameObject> destroyed = o =>
+        {
+            OnObjectDisabled?.Invoke(o);
+            OnObjectDestroyed?.Invoke(o);
+            deletionCount++;
+        };
 
-        var currentQueue = gameObjects;
-        // The drained creation queue is reused as the next frame's update queue.
-        gameObjects = creationQueue;
-        // Deleted and inactive roots are not re-enqueued, so they drop out of the update queue. An
-        // inactive object comes back only when SetActive queues it again.
-        while (currentQueue.TryDequeue(out var gameObject))
+        // Only roots are queued, so destroyed children are taken out of their parents here.
+        foreach (var child in deletions.Where(o => o.Parent != null).ToList())
+        {
+            child.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
+            child.Parent.RemoveChild(child);
+            deletions.Remove(child);
+        }
+
+        // Each root is taken from the front and, while it lives, put back at the end before its
+        // update, so Find sees every root wherever in the frame it is called. Deleted and inactive
+        // roots are not re-enqueued, so they drop out of the update queue. An inactive object
+        // comes back only when SetActive queues it again.
+        for (var count = gameObjects.Count; count > 0; count--)
+        {
+            var gameObject = gameObjects.Dequeue();
             if (deletions.Contains(gameObject))
-                gameObject.LifecycleAtLeast(Lifecycle.Destroyed, o =>
-                {
-                    // A destroyed object receives both the disabled and the destroyed hooks, in
-                    // that order.
-                    OnObjectDisabled?.Invoke(o);
-                    OnObjectDestroyed?.Invoke(o);
-                    deletionCount++;
-                });
+                gameObject.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
             else if (gameObject.State == State.Active)
             {
+                gameObjects.Enqueue(gameObject);
                 gameObject.LifecycleAtLeast(Lifecycle.Started);
                 gameObject.TriggerOnHierarchy(obj =>
                 {
@@ -134,10 +149,10 @@ public class Objects
                     // not just roots.
                     updateCount++;
                 });
-                gameObjects.Enqueue(gameObject);
             }
             else
                 gameObject.TriggerOnHierarchy(_ => setInactiveCount++);
+        }
 
         // Recent counts describe only this Update. Totals are running sums kept in ulong.
         Metrics.DestroyedRecentlyCount = deletionCount;
