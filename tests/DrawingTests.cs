@@ -420,8 +420,12 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
         {
             var extension = new BSDFSpecularExtension { Material = null };
             var basic = Engine.Graphics.Shaders.BasicShader;
-            basic.ApplyExtension(extension);
-            basic.ClearExtensions();
+            // Not taken by the basic shader, so clearing looks for no parameter the shader lacks.
+            Assert.Null(Record.Exception(() =>
+            {
+                basic.ApplyExtension(extension);
+                basic.ClearExtensions();
+            }));
             var bsdf = Engine.Graphics.Shaders.BSDFShader;
             bsdf.ApplyExtension(extension);
             Assert.True(bsdf.UseSpecular);

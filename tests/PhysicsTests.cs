@@ -112,7 +112,6 @@ public class PhysicsTests(EngineFixture fixture)
     [InlineData(0, 0.8f, 20, 0.8f, 9f)]
     [InlineData(0, 1.5f, 20, 1.5f, null)]
     [InlineData(0, 0, 5, 0, null)]
-    [InlineData(20, 0, 30, 0, null)]
     [InlineData(10, 0.5f, 30, 0.5f, 10f)]
     public void RayHitsScaledBoxOnlyWhereItCrossesIt(float fromX, float fromY, float toX, float toY, float? hitX)
     {

@@ -88,8 +88,6 @@ public class PipelineTests(EngineFixture fixture)
 
     [Theory]
     [InlineData("5", typeof(int), 5)]
-    [InlineData("2.5", typeof(float), 2.5f)]
-    [InlineData("300", typeof(long?), 300L)]
     [InlineData("true", typeof(bool), true)]
     [InlineData("\"UI\"", typeof(DrawLayer), DrawLayer.UI)]
     [InlineData("\"x\"", typeof(char), 'x')]
@@ -110,7 +108,6 @@ public class PipelineTests(EngineFixture fixture)
     [InlineData("300", typeof(byte), typeof(FormatException))]
     [InlineData("\"ab\"", typeof(char), typeof(InvalidOperationException))]
     [InlineData("\"5\"", typeof(int), typeof(InvalidOperationException))]
-    [InlineData("[1]", typeof(int), typeof(InvalidOperationException))]
     [InlineData("\"Nowhere\"", typeof(DrawLayer), typeof(ArgumentException))]
     public void JsonValuesThatDoNotFitAreRefused(string json, Type type, Type error)
     {

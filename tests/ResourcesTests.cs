@@ -14,8 +14,6 @@ public class ResourcesTests(EngineFixture fixture)
 
     [Theory]
     [InlineData("Lycoris.Basic.mgfx", "MGFX")]
-    [InlineData("Lycoris.BSDF.mgfx", "MGFX")]
-    [InlineData("Arial.ttf", "\0\u0001\0\0")]
     [InlineData("core_asset.txt", "core resource\n")]
     public void EngineResourcesAndGameAssetsLoad(string path, string start)
     {

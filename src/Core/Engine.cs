@@ -14,7 +14,7 @@ namespace Lycoris.Core;
 public class Engine : Game
 {
     private static Engine? instance;
-    private static readonly Dictionary<Type, ulong> entityIds = new();
+    private static readonly Dictionary<Type, ulong> EntityIds = new();
 
     public static GraphicsApi Graphics { get; private set; }
     public static DeltaTime Time { get; private set; } = new(new GameTime());
@@ -55,10 +55,10 @@ public class Engine : Game
     /// </summary>
     public static ulong NextEntityID(Type type)
     {
-        lock (entityIds)
+        lock (EntityIds)
         {
-            entityIds.TryGetValue(type, out var id);
-            return entityIds[type] = id + 1;
+            EntityIds.TryGetValue(type, out var id);
+            return EntityIds[type] = id + 1;
         }
     }
 

@@ -7,14 +7,14 @@ namespace Lycoris.Logging;
 /// </summary>
 public static class LoggerFactory
 {
-    private static readonly Dictionary<string, Logger> loggers = new();
+    private static readonly Dictionary<string, Logger> Loggers = new();
 
     public static Logger GetLogger([CallerFilePath] string source = "")
     {
         var name = Path.GetFileNameWithoutExtension(source.Replace('\\', '/'));
-        lock (loggers)
+        lock (Loggers)
         {
-            if (!loggers.TryGetValue(name, out var logger)) loggers[name] = logger = new Logger(name);
+            if (!Loggers.TryGetValue(name, out var logger)) Loggers[name] = logger = new Logger(name);
             return logger;
         }
     }

@@ -18,7 +18,7 @@ public static class JsonConverter
             // throw here, so their stored value is read reflectively.
             element = node.GetValue<JsonElement>();
         }
-        catch (Exception) when (node is JsonValue)
+        catch (Exception)
         {
             var value = Backend.Reflections.Fields.Read<object>(node, "Value");
             // Enums in that path must be stored as strings; other types go through ChangeType.

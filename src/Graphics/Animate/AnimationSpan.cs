@@ -27,7 +27,7 @@ internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : I
     public void Reset()
     {
         frameIndex = 0;
-        accumulativeTime = 0;
+        accumulativeTime = keyframes.Select(k => k.Duration).FirstOrDefault();
         FinishedOnce = false;
     }
 

@@ -4,7 +4,7 @@ using Lycoris.Pipeline.Template;
 namespace Lycoris.Pipeline.Serialization.Serializers;
 
 /// <summary>
-/// All behavior comes from the generic base for TextureSampler.
+/// Writes a TextureSampler's filters and wrap modes, each under its member's name.
 /// </summary>
 public class TextureSamplerPISerializer : PipelineInitializer.Serializer<TextureSampler>
 {
