@@ -124,7 +124,7 @@ public class Objects
         for (var count = gameObjects.Count; count > 0; count--)
         {
             var gameObject = gameObjects.Dequeue();
-            if (deletions.Contains(gameObject))
+            if (deletions.Remove(gameObject))
                 gameObject.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
             else if (gameObject.State == State.Active)
             {
