@@ -160,11 +160,12 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
         fixture.Run(() =>
         {
             var ray = Engine.Cameras.Current.ScreenPointToRay(new Vector2(400, 240));
-            var world = Engine.Cameras.Current.ScreenPointToWorld(new Vector2(400, 240));
+            // The top left corner of the screen shows this point of the z = 0 plane.
+            var world = Engine.Cameras.Current.ScreenPointToWorld(Vector2.Zero);
             Assert.Equal(new Vector3(3, 2, Distance), ray.Position);
             Assert.Equal(-1, ray.Direction.Z, 3);
-            Assert.Equal(3, world.X, 2);
-            Assert.Equal(2, world.Y, 2);
+            Assert.Equal(3 - 400 / Scale, world.X, 2);
+            Assert.Equal(2 + 240 / Scale, world.Y, 2);
         });
     }
 
@@ -330,7 +331,13 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
     public void RepeatingAnimationCyclesUntilFrozen()
     {
         var (sprite, red, green, _) = fixture.Run(Animated);
-        Assert.Equal([red, green, red, green, red], Trace(sprite, () => sprite.Animator.Play("hit", true), 30).Select(t => t.Sprite).Take(5));
+        // Names never added throw and leave the animation playing.
+        Assert.Equal([red, green, red, green, red], Trace(sprite, () =>
+        {
+            sprite.Animator.Play("hit", true);
+            Assert.Throws<KeyNotFoundException>(() => sprite.Animator.Play("walk", 0));
+            Assert.Throws<KeyNotFoundException>(() => sprite.Animator.Play("walk"));
+        }, 30).Select(t => t.Sprite).Take(5));
         Assert.Single(Trace(sprite, () => sprite.Animator.Frozen = true, 20));
     }
 
@@ -443,14 +450,20 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
             {
                 Engine.Graphics.Background = Color.Purple;
                 Engine.Graphics.Settings.VSync = false;
-                Engine.Graphics.SetWindowSize(640, 400);
+                Quad();
+                var ui = Create<SpriteObject>(new Vector3(100, 100, 0));
+                (ui.Renderer.Sprite, ui.Renderer.TextureScaling, ui.Renderer.DrawType) = (Sprite.Of(Resources.LoadTextureS("draw_quad.png")), 5, DrawType.UI);
             });
+            fixture.Run(() => Engine.Graphics.SetWindowSize(640, 640));
             fixture.Frames(2);
             fixture.Run(() =>
             {
-                Assert.Equal((640, 400), (Engine.Graphics.Width, Engine.Graphics.Height));
+                Assert.Equal((640, 640), (Engine.Graphics.Width, Engine.Graphics.Height));
                 Assert.Equal(PresentInterval.Immediate, Engine.Graphics.Device.PresentationParameters.PresentationInterval);
-                Assert.Equal(Color.Purple, BackBuffer(new Point(639, 399))[0]);
+                // The scene keeps its proportions and the UI its pixels from the bottom left: the
+                // quad's red corner at (-3.5, 3.5), the UI sprite's red quarter above and left of (100, 100).
+                var corner = (int)(320 - 3.5f * Scale * 4 / 3);
+                Assert.Equal([Color.Purple, Color.Red, Color.Red], BackBuffer(new Point(639, 639), new(corner, corner), new(95, 535)));
             });
         }
         finally

@@ -22,6 +22,12 @@ public class ModelTests(EngineFixture fixture)
     private static Object3D LoadGlb(byte[] bytes) => GltfFile.FromStream(new MemoryStream(bytes)).ReadToObject();
 
     /// <summary>
+    /// model_scene.glb with its JSON edited in place (edits keep the length).
+    /// </summary>
+    private static byte[] Scene(Func<string, string> edit) =>
+        System.Text.Encoding.Latin1.GetBytes(edit(System.Text.Encoding.Latin1.GetString(Resources.LoadBytes("model_scene.glb"))));
+
+    /// <summary>
     /// Shows the model, turned by the rotation, to a new camera at (0, 0, 10) and returns the colours
     /// drawn at the given model-space points.
     /// </summary>
@@ -69,6 +75,10 @@ public class ModelTests(EngineFixture fixture)
         var colors = Draw(cube, () => new BeShader(), new Vector3(30, 0, 0), null, new Vector3(0, -0.3f, 1), new Vector3(0, 1, 0));
         AssertNear(new Color(230, 140, 40), colors[0]);
         AssertNear(new Color(51, 77, 255), colors[1]);
+
+        // model_quad.mtl has no "d" line and maps draw_quad.png, red at the top left, where vt is (0, 1).
+        var quad = fixture.Run(() => LoadObj("mtllib model_quad.mtl\nv -1 -1 0\nv 1 -1 0\nv 1 1 0\nv -1 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nusemtl Quad\nf 1/1 2/2 3/3 4/4\n"));
+        Assert.Equal([Color.Red, Color.White], Draw(quad, () => new BeShader(), Vector3.Zero, null, new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, -0.5f, 0)));
     }
 
     [Fact]
@@ -87,7 +97,13 @@ public class ModelTests(EngineFixture fixture)
         // The marker's node sits at (1.5, 0, 0.5) under a root turned 90° about Z and scaled by 2.
         AssertNear(new Vector3(0, 4, 1), Vector3.Transform(new Vector3(0.5f, 0, 0), scene[1].Transform));
 
-        Color[] Lit(Vector3 light) => Draw(scene, null, Vector3.Zero, shader =>
+        // The glass's VEC4 colours read as tangents, and its metallic and roughness factors left to their default, 1.
+        const string factors = ",\"metallicFactor\":0,\"roughnessFactor\":0.2";
+        var tangents = fixture.Run(() => LoadGlb(Scene(text => text.Replace("COLOR_0", "TANGENT").Replace(factors, "".PadRight(factors.Length)))));
+        var material = (BSDFMaterial)tangents[0][0].Material!;
+        Assert.Equal((1f, 1f), (material.MetallicFactor, material.RoughnessFactor));
+
+        Color[] Lit(Vector3 light) => Draw(tangents, null, Vector3.Zero, shader =>
         {
             shader.PrimaryLight.Position = light;
             shader.AmbientLight.Intensity = 0.1f;
@@ -108,14 +124,18 @@ public class ModelTests(EngineFixture fixture)
             var vertices = new[] { Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.UnitX, Vector3.UnitY }.Select(p => new AnyVertex(p, Color.White)).ToList();
             var mesh = new Mesh { Scale = new Vector3(2), Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, MathHelper.PiOver2), Translation = new Vector3(2, 0, 0) };
             mesh.Add(new SimpleSubMesh(new AnyVertices(vertices), null, 2, new SimpleMaterial { DiffuseColor = new Vector3(1, 0, 1), Opacity = 1 }));
-            return (scene, new Object3D(scene), new Object3D([mesh]));
+            // A copy of the mesh replaces an empty one, and hiding the original's sub-mesh leaves the copy's shown.
+            var triangle = new Object3D([new Mesh()]) { [0] = new Mesh(mesh) };
+            mesh[0].Hidden = true;
+            return (scene, new Object3D(scene), triangle);
         });
 
+        Assert.Equal(["Root", "Marker"], copy.Select(mesh => mesh.Name));
         Assert.Equal(scene.SubMeshes.Select(pair => pair.Item1.Material), copy.SubMeshes.Select(pair => pair.Item1.Material));
         Assert.Equal(PrimitiveType.TriangleStrip, copy.SubMeshes.ElementAt(1).Item1.PrimitiveType);
 
         // Scale, then rotation, then translation: the centroid (1/3, 1/3) lands at (4/3, 2/3).
-        var color = Draw(triangle, () => new BeShader(), Vector3.Zero, null, Vector3.Transform(new Vector3(1 / 3f, 1 / 3f, 0), triangle[0].Transform));
+        var color = Draw(triangle, () => new BeShader(), Vector3.Zero, null, new Vector3(4 / 3f, 2 / 3f, 0));
         AssertNear(Color.Magenta, color[0]);
     }
 
@@ -160,10 +180,8 @@ public class ModelTests(EngineFixture fixture)
     [Fact]
     public void GltfImageLoadsFromContentByUri()
     {
-        var text = System.Text.Encoding.Latin1.GetString(Resources.LoadBytes("model_scene.glb"));
         const string embedded = "\"bufferView\":9,\"mimeType\":\"image/png\"";
-        var bytes = System.Text.Encoding.Latin1.GetBytes(text.Replace(embedded, "\"uri\":\"model_crate.png\"".PadRight(embedded.Length)));
-        var scene = fixture.Run(() => LoadGlb(bytes));
+        var scene = fixture.Run(() => LoadGlb(Scene(text => text.Replace(embedded, "\"uri\":\"model_crate.png\"".PadRight(embedded.Length)))));
         Assert.Equal("model_crate.png", ((BSDFMaterial)scene[0][1].Material!).BaseTexture.Name);
     }
 

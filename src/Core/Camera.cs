@@ -86,13 +86,13 @@ public class Camera : Component, Graphics.Rendering.IRenderSpan, Graphics.Render
         return new Ray(Position, direction);
     }
 
+    /// <summary>
+    /// Where the ray from the screen point meets the plane z = 0.
+    /// </summary>
     public Vector2 ScreenPointToWorld(Vector2 position)
     {
-        var viewport = Engine.Graphics.Device.Viewport;
-        var point = new Vector3(position, 0);
-        var projection = Engine.Cameras.Current.ProjectionMatrix;
-        var view = Engine.Cameras.Current.ViewMatrix;
-        var vector = viewport.Unproject(point, projection, view, Matrix.Identity);
+        var ray = ScreenPointToRay(position);
+        var vector = ray.Position - ray.Direction * (ray.Position.Z / ray.Direction.Z);
         return new Vector2(vector.X, vector.Y);
     }
 

@@ -42,10 +42,6 @@ internal class Graphics : GraphicsApi
 
 		shaders = new();
 
-		// Origin at the bottom left with Y up, using the viewport size at setup; it is not
-		// recomputed on resize here.
-		OrthographicProjection = Matrix.CreateOrthographicOffCenter(0f, Width, 0f, Height, NearPlane, -FarPlane);
-		
 		// A 2x2 black and magenta checker used as the fallback texture; nearest sampling keeps the
 		// four cells sharp.
 		BlankTexture = CreateTextureS(2, 2);
@@ -73,6 +69,10 @@ internal class Graphics : GraphicsApi
 	protected override void Draw(DeltaTime deltaTime, Camera camera, bool isNewDraw)
 	{
 		engine.CamerasInternal.DrawCamera = camera;
+		// Both projections follow the viewport, so they keep up with a resize. The UI's has its
+		// origin at the bottom left with Y up.
+		camera.AspectRatio = Device.Viewport.AspectRatio;
+		OrthographicProjection = Matrix.CreateOrthographicOffCenter(0f, Width, 0f, Height, NearPlane, -FarPlane);
 		if (isNewDraw)
 		{
 			LyGLApi.Clear(Background);

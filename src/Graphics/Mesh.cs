@@ -21,11 +21,12 @@ public class Mesh : IReadOnlyList<ISubMesh>
 	}
 
 	/// <summary>
-	/// Copies the list and clones each sub-mesh, but leaves the transform and name at their
-	/// defaults.
+	/// Copies the name, the transform and the list, cloning each sub-mesh.
 	/// </summary>
 	public Mesh(Mesh source) : this()
 	{
+		Name = source.Name;
+		Transform = source.Transform;
 		subMeshes = source.subMeshes.Select(m => m.Clone()).ToList();
 	}
 

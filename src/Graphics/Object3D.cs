@@ -92,9 +92,11 @@ public class Object3D : MeshCollection
 	public Mesh this[int index]
 	{
 		get => meshes[index];
-		// Only the mesh list changes here; the sorted sub-mesh list still holds the old mesh's
-		// entries.
-		set => meshes[index] = value;
+		set
+		{
+			RemoveAt(index);
+			Insert(index, value);
+		}
 	}
 
 	public Mesh? this[string name]

@@ -62,14 +62,19 @@ public class SimpleSubMesh : ISubMesh
 	public BufferType BufferType { get; set; } = BufferType.ElementArrayBuffer;
 
 	/// <summary>
-	/// Ignore this method. Return itself.
+	/// A new sub-mesh with its own GPU buffers, built from the same vertices and indices, and the
+	/// same settings.
 	/// </summary>
-	/// <returns></returns>
 	public ISubMesh Clone()
 	{
-		// Returns the same instance, so copied meshes share these GPU buffers and settings, and a
-		// change to one shows in all copies.
-		return this;
+		return new SimpleSubMesh(Vertices, Indices, Primitives, null)
+		{
+			Name = Name,
+			Hidden = Hidden,
+			Material = Material,
+			TopologyType = TopologyType,
+			BufferType = BufferType
+		};
 	}
 
 	/// <summary>

@@ -87,7 +87,9 @@ public class ObjFile
 							vertexNormals.Add(commAd.Vector3());
 							break;
 						case CommandType.VertexTexture:
-							vertexUVs.Add(commAd.Vector2());
+							// OBJ's v runs up from the bottom of the image and a texture's rows down from
+							// the top, so (u, v) is kept as (u, 1 - v).
+							vertexUVs.Add(commAd.Vector2() * new Vector2(1, -1) + Vector2.UnitY);
 							break;
 						case CommandType.Face:
 							{

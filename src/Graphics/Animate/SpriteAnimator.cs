@@ -60,9 +60,8 @@ public class SpriteAnimator : Component
         if (Animation == animation)
             return;
 
-        this.animation = ThrowIfNull(animation);
-
-        var animation2 = ThrowIfNull(CurrentAnimation);
+        var animation2 = Animations[ThrowIfNull(animation)];
+        this.animation = animation;
         animationSpan = animation2.CreateSpan();
         animationSpan.Repeat = repeat ?? Repeat;
     }
@@ -74,8 +73,8 @@ public class SpriteAnimator : Component
     {
         if (this.animation != animation)
         {
-            this.animation = ThrowIfNull(animation);
-            var animation2 = ThrowIfNull(CurrentAnimation);
+            var animation2 = Animations[ThrowIfNull(animation)];
+            this.animation = animation;
             animationSpan = animation2.CreateSpan();
         }
 

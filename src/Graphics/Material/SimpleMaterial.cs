@@ -23,7 +23,7 @@ public class SimpleMaterial(string? name = null) : IMaterial
 
     public float SpecularExponent;
 
-    private float opacity;
+    private float opacity = 1;
 
     /// <summary>
     /// Goes through SetOpacity, so negative values throw; zero is accepted.

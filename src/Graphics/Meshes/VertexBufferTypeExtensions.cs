@@ -32,13 +32,13 @@ public static class VertexBufferTypeExtensions
         ]
     );
     /// <summary>
-    /// Tangents are declared as Vector3, while ComplexSubMesh adds tangent data as Vector4.
+    /// Tangents are Vector4, as glTF gives them: the w component is the bitangent's sign.
     /// </summary>
     public static readonly VertexDeclaration TangentDeclaration = new(
         [
             new VertexElement(
                 0,
-                VertexElementFormat.Vector3,
+                VertexElementFormat.Vector4,
                 VertexElementUsage.Tangent,
                 0
             )

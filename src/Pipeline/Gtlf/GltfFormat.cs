@@ -298,9 +298,9 @@ public class GtlfMaterial
     [JsonPropertyName("baseColorTexture")]
     public GltfTextureInfo? BaseColorTexture { get; set; }
     [JsonPropertyName("metallicFactor")]
-    public float MetallicFactor { get; set; }
+    public float MetallicFactor { get; set; } = 1.0f;
     [JsonPropertyName("roughnessFactor")]
-    public float RoughnessFactor { get; set; }
+    public float RoughnessFactor { get; set; } = 1.0f;
     [JsonPropertyName("metallicRoughnessTexture")]
     public GltfTextureInfo? MetallicRoughnessTexture { get; set; }
     
