@@ -269,19 +269,16 @@ public class ObjectsTests(EngineFixture fixture)
         Assert.Equal(inactive + 1, fixture.Run(() => metrics.SetInactiveTotalCount));
         fixture.Run(() => GameObject.Enable(root));
         fixture.Frames(1);
-        var destroyedChild = fixture.Run(() =>
+        // A destroyed child counts alone; a destroyed root counts with the child it still has.
+        foreach (var (destroy, count) in new[] { (root.GetChildren().First(), 1ul), (root, 2ul) })
         {
-            GameObject.Destroy(root.GetChildren().First());
-            return metrics.DestroyedTotalCount;
-        });
-        fixture.Frames(1);
-        Assert.Equal(destroyedChild + 1, fixture.Run(() => metrics.DestroyedTotalCount));
-        var destroyed = fixture.Run(() =>
-        {
-            GameObject.Destroy(root);
-            return metrics.DestroyedTotalCount;
-        });
-        fixture.Frames(1);
-        Assert.Equal(destroyed + 2, fixture.Run(() => metrics.DestroyedTotalCount));
+            var destroyed = fixture.Run(() =>
+            {
+                GameObject.Destroy(destroy);
+                return metrics.DestroyedTotalCount;
+            });
+            fixture.Frames(1);
+            Assert.Equal(destroyed + count, fixture.Run(() => metrics.DestroyedTotalCount));
+        }
     }
 }
