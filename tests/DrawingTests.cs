@@ -16,6 +16,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using IDrawable = Lycoris.Core.Object.IDrawable;
 using Rectangle = Lycoris.Graphics.Geometry.Rectangle;
 
 namespace Lycoris.Tests;
@@ -277,6 +278,14 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
         Assert.Equal(Color.Lime, ColorAt(0, 0.1f));
         fixture.Run(() => red.Transform.Position = new Vector3(0, -0.2f, 0));
         Assert.Equal(Color.Red, ColorAt(0, -0.1f));
+        // Drawables that are not components have no position, and compare as equal.
+        Assert.Equal(0, IDrawable.Comparer.Compare(new Unplaced(), new Unplaced()));
+    }
+
+    private class Unplaced : IDrawable
+    {
+        public DrawLayer DrawLayer => DrawLayer.ByDistance3D;
+        public void Draw(IRenderSpan renderSpan) { }
     }
 
     private (AnimatedObject, Sprite red, Sprite green, Sprite blue) Animated()

@@ -236,8 +236,42 @@ public class ObjectsTests(EngineFixture fixture)
         Assert.NotEmpty(times);
         Assert.Equal(times.Count, times.Distinct(ReferenceEqualityComparer.Instance).Count());
 
+        // Disabling the child of a disabled parent calls nothing again, and the parent, destroyed
+        // once it has left the update queue, is destroyed with its child.
+        fixture.Run(() => GameObject.Disable(parent));
+        fixture.Frames(1);
+        var disables = fixture.Run(() => Log.Count(l => l == "kid.OnDisable"));
+        fixture.Run(() => GameObject.Disable(parent.GetChildren().Single()));
+        Assert.Equal(disables, fixture.Run(() => Log.Count(l => l == "kid.OnDisable")));
         fixture.Run(() => GameObject.Destroy(parent));
         fixture.Frames(1);
+        Assert.Equal(State.Destroyed, parent.State);
+        Assert.Contains("kid.OnDestroy", fixture.Run(() => Log.ToList()));
+    }
+
+    private class Waker : Component
+    {
+        internal GameObject Sleeper;
+        protected internal override void FixedUpdate()
+        {
+            if (Sleeper != null) GameObject.Enable(Sleeper);
+        }
+    }
+
+    [Fact]
+    public void AFixedUpdateMayEnableAnotherRoot()
+    {
+        var (sleeper, waker) = fixture.Run(() => (CreateActor("sleeper"), CreateActor("waker").AddComponent<Waker>()));
+        fixture.Frames(2);
+        fixture.Run(() => GameObject.Disable(sleeper));
+        fixture.Frames(1);
+        fixture.Run(() =>
+        {
+            waker.Sleeper = sleeper;
+            Engine.Objects.FixedUpdate();
+        });
+        Assert.Equal(State.Active, sleeper.State);
+        fixture.Run(() => Array.ForEach([sleeper, waker.GameObject], GameObject.Destroy));
     }
 
     [Fact]

@@ -160,7 +160,8 @@ public class Attributes
 
     public override int GetHashCode()
     {
-        return data.GetHashCode();
+        // Equal instances hold the same keys, whatever their order.
+        return data.Keys.Aggregate(0, (hash, key) => hash ^ key.GetHashCode());
     }
 
     /// <summary>

@@ -33,8 +33,7 @@ public class LazyFunc<T>
 
     public T? GetOrDefault(T? defaultValue = default)
     {
-        // DateTime.Now is read only when a delay is in use, so Once instances store MinValue as
-        // their fetch time.
+        // DateTime.Now is read for the expiry check only when a delay is in use.
         var now = DateTime.MinValue;
         if (value != null && (refreshDelay <= 0 ||
             (now = DateTime.Now).Subtract(lastFetch).TotalSeconds < refreshDelay))
@@ -42,7 +41,7 @@ public class LazyFunc<T>
             return value ?? defaultValue;
         }
 
-        lastFetch = now;
+        lastFetch = DateTime.Now;
         // A null result is not cached, so the getter runs again on every call until it returns
         // non-null.
         value = getter();

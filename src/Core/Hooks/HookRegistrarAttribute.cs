@@ -31,11 +31,11 @@ internal class HookRegistrarAttribute(int order, params string[] methods) : Attr
             {
                 try
                 {
-                    // Tries a static method first. Any exception, not only a missing method, falls
-                    // through to the instance path.
+                    // Tries a static method first. Only a missing static method falls through to
+                    // the instance path; an exception thrown by the method itself is passed on.
                     Methods.FindStatic(type, methodName).Invoke(hooks);
                 }
-                catch (System.Exception)
+                catch (MissingMethodException)
                 {
                     // Abstract types cannot be constructed, so only static methods of theirs are
                     // used.

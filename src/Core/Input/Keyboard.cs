@@ -32,6 +32,12 @@ public static class Keyboard
 
   public static bool IsKeyUp(Keys key, InputFlags inputFlags = InputFlags.Default)
   {
+    if (inputFlags.HasFlag(InputFlags.FocusedOnly))
+    {
+      if (!Engine.IsFocused)
+        return false;
+    }
+
     var state = Microsoft.Xna.Framework.Input.Keyboard.GetState();
     return state.IsKeyUp(key);
   }

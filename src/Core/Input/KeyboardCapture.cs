@@ -25,6 +25,11 @@ public class KeyboardCapture
 
   public bool IsKeyUp(Keys key, InputFlags inputFlags = InputFlags.Default)
   {
+    if (inputFlags.HasFlag(InputFlags.FocusedOnly))
+    {
+      if (!Engine.IsFocused)
+        return false;
+    }
     return state.IsKeyUp(key);
   }
 

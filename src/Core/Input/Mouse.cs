@@ -33,6 +33,12 @@ public static class Mouse
 
   public static bool IsReleased(MouseButton mouseButton, InputFlags inputFlags = InputFlags.Default)
   {
+    if (inputFlags.HasFlag(InputFlags.FocusedOnly))
+    {
+      if (!Engine.IsFocused)
+        return false;
+    }
+
     var state = Microsoft.Xna.Framework.Input.Mouse.GetState();
     return mouseButton switch
     {

@@ -37,6 +37,12 @@ public class MouseCapture
 
   public bool IsReleased(MouseButton mouseButton, InputFlags inputFlags = InputFlags.Default)
   {
+    if (inputFlags.HasFlag(InputFlags.FocusedOnly))
+    {
+      if (!Engine.IsFocused)
+        return false;
+    }
+
     return mouseButton switch
     {
       MouseButton.Left => state.LeftButton == ButtonState.Released,

@@ -253,8 +253,9 @@ public class GameObject : LyEntity
     internal void LifecycleAtLeast(Lifecycle lifecycle, Action<GameObject> callback = null)
     {
         desiredLifecycle = lifecycle;
-        // A destroyed or Disabled object skips everything, including its children.
-        if (Lifecycle < Lifecycle.Destroyed && !Lifecycle.HasFlag(Lifecycle.Disabled)) // Prevent useless calculation
+        // A destroyed object skips everything, including its children; so does a Disabled one,
+        // unless it is being destroyed.
+        if (Lifecycle < Lifecycle.Destroyed && (!Lifecycle.HasFlag(Lifecycle.Disabled) || lifecycle >= Lifecycle.Destroyed)) // Prevent useless calculation
         {
             // Count is re-read each pass, so components added during callbacks such as Awake are
             // visited too.
@@ -270,8 +271,10 @@ public class GameObject : LyEntity
                 children[i].LifecycleAtLeast(lifecycle, callback);
 
             // OnEnable runs on every call that requests Active, not only on the first activation.
+            // A loaded object is marked active again, as disabling its parent cleared the mark.
             if (lifecycle.HasFlag(Lifecycle.Active) && lifecycle >= Lifecycle.Awake)
             {
+                if (IsLoaded) Lifecycle |= Lifecycle.Active;
                 OnEnable();
                 callback?.Invoke(this);
             }

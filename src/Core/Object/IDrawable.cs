@@ -44,8 +44,9 @@ public interface IDrawable
             if (x.DrawLayer == DrawLayer.ByDistance3D || x.DrawLayer == DrawLayer.ByDistanceSprite)
             {
                 // A drawable that is not a component has no position. A non-component x sorts
-                // after y, and a non-component y sorts after x.
-                if (x is not Component cx) return int.MaxValue;
+                // after a component y, a non-component y after a component x, and two
+                // non-components compare as equal.
+                if (x is not Component cx) return y is Component ? int.MaxValue : 0;
                 if (y is not Component cy) return int.MinValue;
                 // Nearer to the current camera sorts first. A current camera must exist.
                 Vector3 cp = Engine.Cameras.Current.GameObject.Transform.WorldPosition;
@@ -56,7 +57,7 @@ public interface IDrawable
 
             if (x.DrawLayer == DrawLayer.SpriteYSort)
             {
-                if (x is not Component cx) return int.MaxValue;
+                if (x is not Component cx) return y is Component ? int.MaxValue : 0;
                 if (y is not Component cy) return int.MinValue;
                 // Lower world Y sorts first.
                 return cx.GameObject.Transform.WorldPosition.Y.CompareTo(cy.GameObject.Transform.WorldPosition.Y);
@@ -64,7 +65,7 @@ public interface IDrawable
 
             if (x.DrawLayer == DrawLayer.SpriteZSort)
             {
-                if (x is not Component cx) return int.MaxValue;
+                if (x is not Component cx) return y is Component ? int.MaxValue : 0;
                 if (y is not Component cy) return int.MinValue;
                 // Lower world Z sorts first.
                 return cx.GameObject.Transform.WorldPosition.Z.CompareTo(cy.GameObject.Transform.WorldPosition.Z);

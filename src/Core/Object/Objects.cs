@@ -109,11 +109,12 @@ public class Objects
             deletionCount++;
         };
 
-        // Only roots are queued, so destroyed children are taken out of their parents here.
-        foreach (var child in deletions.Where(o => o.Parent != null).ToList())
+        // Only active roots are queued, so destroyed children, taken out of their parents, and
+        // inactive roots that have left the queue are destroyed here.
+        foreach (var child in deletions.Where(o => o.Parent != null || !gameObjects.Contains(o)).ToList())
         {
             child.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
-            child.Parent.RemoveChild(child);
+            child.Parent?.RemoveChild(child);
             deletions.Remove(child);
         }
 
@@ -173,7 +174,8 @@ public class Objects
     {
         // Only objects already in the update queue are visited. Objects still in creations get no
         // FixedUpdate until they have passed through one Update.
-        foreach (var gameObject in gameObjects.Where(g => g.State == State.Active))
+        // A snapshot, so an object that a FixedUpdate activates joins the queue without breaking it.
+        foreach (var gameObject in gameObjects.Where(g => g.State == State.Active).ToList())
             gameObject.TriggerOnHierarchy(obj =>
             {
                 foreach (var component in obj.Components.Where(c => c.Enabled))
@@ -240,8 +242,9 @@ public class Objects
             o.OnDisable();
             OnObjectDisabled?.Invoke(o);
         });
-        // Cleared only after the walk, which visits children only while their parent is active.
-        gameObject.Lifecycle &= ~Lifecycle.Active;
+        // Cleared on the whole hierarchy only after the walk, which visits children only while
+        // their parent is active.
+        gameObject.TriggerOnHierarchy(true, o => o.Lifecycle &= ~Lifecycle.Active);
         gameObject.Lifecycle |= Lifecycle.Disabled;
     }
 
