@@ -1,3 +1,4 @@
+using System.Globalization;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Core;
 using Lycoris.Core.Exception;
@@ -115,6 +116,21 @@ public class ModelTests(EngineFixture fixture)
     }
 
     [Fact]
+    public void GltfDefaultsApplyAndUnknownChunksAreSkipped()
+    {
+        // The glass material without its metallic-roughness block, in mask mode without a cutoff.
+        const string glass = "\"pbrMetallicRoughness\":{\"baseColorFactor\":[0.6,0.8,1,0.5],\"metallicFactor\":0,\"roughnessFactor\":0.2},\"alphaMode\":\"BLEND\"";
+        var masked = fixture.Run(() => LoadGlb(Scene(text => text.Replace(glass, "\"alphaMode\":\"MASK\"".PadRight(glass.Length)))));
+        var material = (BSDFMaterial)masked[0][0].Material!;
+        Assert.Equal((0.5f, Vector4.One, 1f), (material.AlphaCutoff, material.BaseColor, material.RoughnessFactor));
+
+        // A chunk of type "XYZW" after the binary chunk, counted in the header's length.
+        byte[] bytes = [.. Resources.LoadBytes("model_scene.glb"), 4, 0, 0, 0, .. "XYZW"u8, 0, 0, 0, 0];
+        BitConverter.TryWriteBytes(bytes.AsSpan(8), bytes.Length);
+        Assert.Equal(["Root", "Marker"], fixture.Run(() => LoadGlb(bytes)).Select(mesh => mesh.Name));
+    }
+
+    [Fact]
     public void MeshesComposeSortAndCopy()
     {
         var (scene, copy, triangle) = fixture.Run(() =>
@@ -156,6 +172,25 @@ public class ModelTests(EngineFixture fixture)
     {
         var error = Assert.Throws<FileFormatException>(() => LoadObj(text));
         Assert.Contains($"line {line}", error.Message);
+    }
+
+    [Fact]
+    public void ObjAndMtlReadCrLfSpacingCommentsAndDotDecimals()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var obj = LoadObj("v 0 0 0\r\n\r\nv 0.5 0 0\r\nv 0 1 0\r\ns off\r\nf 1  2 3 # corners\r\n");
+            Assert.Equal(new Vector3(0.5f, 0, 0), ((SimpleSubMesh)obj[0][0]).Vertices.AsVertexPositionArray()[1].Position);
+            var mtl = MaterialFile.FromStream(new MemoryStream("newmtl Red\r\n\r\nKd 0.5  0.25 1 # red\r\n"u8.ToArray())).ReadToMaterials();
+            Assert.Equal(new Vector3(0.5f, 0.25f, 1), mtl["Red"].DiffuseColor);
+            Assert.Equal(1.5f, new ResourceStream(new MemoryStream("1.5"u8.ToArray())).ReadAsFloat(3));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

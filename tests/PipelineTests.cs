@@ -155,4 +155,12 @@ public class PipelineTests(EngineFixture fixture)
 
         Assert.Same(value, Assert.Single(Serialized));
     }
+
+    [Fact]
+    public void SerializedSkipsOnlyPrivatePropertiesByDefault()
+    {
+        var serialized = new SerializedAttribute();
+        Assert.Equal([false, false, false, true],
+            new[] { Visibility.Public, Visibility.Internal, Visibility.Protected, Visibility.Private }.Select(visibility => serialized.ShouldSkip(visibility)));
+    }
 }

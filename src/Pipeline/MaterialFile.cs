@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Lycoris.Core;
 using Lycoris.Core.Exception;
 using Lycoris.Graphics;
@@ -31,7 +32,7 @@ public class MaterialFile
 
 	public static MaterialFile FromFile(string file)
 	{
-		return new MaterialFile(System.IO.File.OpenRead(file));
+		return new MaterialFile(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(file)));
 	}
 
 	public static MaterialFile FromStream(System.IO.Stream stream)
@@ -135,7 +136,7 @@ public class MaterialFile
 	/// <summary>
 	/// Dispatches on the first byte of a line and then reads the rest of the line as arguments.
 	/// Comments and blank lines are skipped by recursion, so a long run of them nests calls deeply.
-	/// Only '\n' ends a line, so a '\r' before it stays in the last argument.
+	/// Only '\n' ends a line; a '\r' before it is skipped like a space.
 	/// </summary>
 	private static Command ConsumeCommand(ResourceStream stream)
 	{
@@ -218,6 +219,7 @@ public class MaterialFile
 				// dropped.
 				new Command(CommandType.Comment, stream, ignoreFirst: false);
 				return ConsumeCommand(stream);
+			case 13:
 			case 10:
 				return ConsumeCommand(stream);
 			default:
@@ -268,8 +270,8 @@ public class MaterialFile
 			{
 				stream.ReadByte();
 			}
-			// Leading spaces are skipped until the first non-space byte, so they don't produce
-			// empty arguments. Repeated spaces later in the line still add empty strings.
+			// Leading spaces are skipped until the first non-space byte, and repeated spaces later in
+			// the line add no empty strings.
 			bool flag2 = true;
 			while (true)
 			{
@@ -279,9 +281,9 @@ public class MaterialFile
 				{
 					break;
 				}
-				if (num == 32)
+				if (num == 32 || num == 13)
 				{
-					if (!flag2)
+					if (!flag2 && stringBuilder.Length > 0)
 					{
 						arguments.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
@@ -330,14 +332,14 @@ public class MaterialFile
 
 		public float Float(int arg = 0)
 		{
-			return float.Parse(arguments[arg]);
+			return float.Parse(arguments[arg], CultureInfo.InvariantCulture);
 		}
 
 		public float Opactiy
 		{
 			get
 			{
-				float num = float.Parse(arguments[0]);
+				float num = float.Parse(arguments[0], CultureInfo.InvariantCulture);
 				if (Inverted)
 				{
 					num = 1f - num;

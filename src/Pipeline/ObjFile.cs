@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Lycoris.Core.Exception;
 using Lycoris.Graphics;
@@ -23,7 +24,7 @@ public class ObjFile
 
 	public static ObjFile FromFile(string file)
 	{
-		return new ObjFile(System.IO.File.OpenRead(file));
+		return new ObjFile(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(file)));
 	}
 
 	public static ObjFile FromStream(System.IO.Stream stream)
@@ -234,6 +235,7 @@ public class ObjFile
 				return new Command(CommandType.SmoothShading, stream);
 			case 108:
 				return new Command(CommandType.Line, stream);
+			case 13:
 			case 10:
 				return ConsumeCommand(stream);
 			default:
@@ -287,9 +289,9 @@ public class ObjFile
 				{
 					break;
 				}
-				if (num == 32)
+				if (num == 32 || num == 13)
 				{
-					if (!flag2)
+					if (!flag2 && stringBuilder.Length > 0)
 					{
 						arguments.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
@@ -339,7 +341,7 @@ public class ObjFile
 
 		public float Float(int arg)
 		{
-			return float.Parse(arguments[arg]);
+			return float.Parse(arguments[arg], CultureInfo.InvariantCulture);
 		}
 
 		public int SmoothShading()

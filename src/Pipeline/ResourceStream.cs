@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -103,9 +104,8 @@ public class ResourceStream : Stream
 
     public float ReadAsFloat(int bytes)
     {
-        // float.Parse uses the current culture, so a file written with '.' decimals can fail or
-        // misparse under a ',' culture.
-        return float.Parse(this.ReadAsString(bytes));
+        // Files write '.' decimals whatever the machine's culture.
+        return float.Parse(this.ReadAsString(bytes), CultureInfo.InvariantCulture);
     }
 
     public int ReadAsInt(int bytes)

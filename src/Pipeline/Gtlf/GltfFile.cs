@@ -34,7 +34,7 @@ public class GltfFile
         }
     }
     
-    public static GltfFile FromFile(string file) => new GltfFile(File.OpenRead(file));
+    public static GltfFile FromFile(string file) => new GltfFile(new MemoryStream(File.ReadAllBytes(file)));
     
     public static GltfFile FromStream(Stream stream) => new GltfFile(stream);
 
@@ -54,10 +54,9 @@ public class GltfFile
         fileLength = length;
         
         // Json chunk
-        if (!ReadChunk(out GltfChunk? jsonChunk))
+        if (!ReadChunk(out GltfChunk? jsonChunk) || jsonChunk is not JsonChunk)
             throw new FileFormatException("Invalid file format");
-        // The first chunk must be JSON; ReadChunk only creates a JsonChunk for that type, so this
-        // cast fails otherwise.
+        // The first chunk must be JSON; ReadChunk only creates a JsonChunk for that type.
         GltfJsonFragment json = ((JsonChunk) jsonChunk).Json;
         GltfBuffer? buffer = json.Buffers.FirstOrDefault();
         // Only the first buffer can take the binary chunk, and only when it has no URI; then the
@@ -65,14 +64,14 @@ public class GltfFile
         if (buffer is not null && buffer.URI is null)
         {
             //bin chunk (if exists)
-            if (!ReadChunk(out GltfChunk? binaryChunk))
+            if (!ReadChunk(out GltfChunk? binaryChunk) || binaryChunk is not BinaryChunk)
                 throw new FileFormatException("Invalid file format");
             buffer.Data = ((BinaryChunk) binaryChunk).Data;
         }
 
         List<GltfChunk> customChunks = new List<GltfChunk>();
-        // Remaining chunks are collected until the stream ends, so trailing chunks of a known type
-        // do not break loading.
+        // Remaining chunks are collected until the stream ends, so trailing chunks of any type do
+        // not break loading.
         while (ReadChunk(out GltfChunk? customChunk))
         {
             customChunks.Add(customChunk);
@@ -247,7 +246,10 @@ public class GltfFile
                 chunk = new BinaryChunk(stream, length);
                 break;
             default:
-                throw new FileFormatException("Invalid chunk type");
+                // Chunks of other types are skipped, as the format requires.
+                stream.ReadExactly(new byte[length]);
+                chunk = new GltfChunk();
+                break;
         }
 
         return true;

@@ -197,7 +197,7 @@ public class GtlfMaterial
   public object? Extras { get; set; }
   
   [JsonPropertyName("pbrMetallicRoughness")]
-  public Roughness? PbrMetallicRoughness { get; set; }
+  public Roughness? PbrMetallicRoughness { get; set; } = new();
   
   [JsonPropertyName("normalTexture")]
   public MaterialNormalTexture? NormalTexture { get; set; }
@@ -211,7 +211,7 @@ public class GtlfMaterial
   [JsonPropertyName("alphaMode")]
   public string? AlphaMode { get; set; }
   [JsonPropertyName("alphaCutoff")]
-  public float AlphaCutoff { get; set; }
+  public float AlphaCutoff { get; set; } = 0.5f;
   [JsonPropertyName("doubleSided")]
   public bool DoubleSided { get; set; }
   
@@ -236,7 +236,7 @@ public class GtlfMaterial
     };
     
     
-    // PbrMetallicRoughness is dereferenced without a check, so a material lacking it throws here.
+    // A material lacking PbrMetallicRoughness keeps the block's defaults.
     var material = new BSDFMaterial
     {
       Name = Name,

@@ -23,8 +23,8 @@ public class GltfTexture
     public dynamic? Extras { get; set; }
     
     /// <summary>
-    /// Images are cached in the atlas by source index, so textures sharing an image load it only
-    /// once.
+    /// Images are cached in the atlas by source and sampler index, so textures sharing an image and
+    /// a sampler load it only once.
     /// </summary>
     public DescribedTexture ToTexture(GltfJsonFragment json, GltfAtlas atlas, uint uv)
     {
@@ -32,10 +32,13 @@ public class GltfTexture
             throw new NotImplementedException("Texture cannot have no source");
         // A missing sampler falls back to the default sampler.
         TextureSampler sampler = Sampler.HasValue ? json.Samplers[Sampler.Value].TextureSampler : TextureSampler.Default;
-        if (!atlas.TryGetImage(Source.Value, out var texture))
+        // The texture keeps its sampler, so each sampler gets its own key: no sampler gives the source
+        // index, sampler n gives source + images * (n + 1).
+        int image = Source.Value + json.Images.Count * ((Sampler ?? -1) + 1);
+        if (!atlas.TryGetImage(image, out var texture))
         {
             texture = json.Images[Source.Value].ToTexture(json, Source.Value, sampler);
-            atlas.Put(Source.Value, texture);
+            atlas.Put(image, texture);
         }
         return new DescribedTexture(texture, uv);
     }

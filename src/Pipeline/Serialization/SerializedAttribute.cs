@@ -92,6 +92,10 @@ public class SerializedAttribute : System.Attribute
             return false;
         if (this.Visibility.HasFlag(Visibility.Private) && memberVisibility.HasFlag(Visibility.Private))
             return false;
+        if (this.Visibility.HasFlag(Visibility.Internal) && memberVisibility.HasFlag(Visibility.Internal))
+            return false;
+        if (this.Visibility.HasFlag(Visibility.Protected) && memberVisibility.HasFlag(Visibility.Protected))
+            return false;
 
         return true;
     }
