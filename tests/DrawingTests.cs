@@ -356,6 +356,8 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
         var rectangle = fixture.Run(() =>
         {
             Camera();
+            // MonoGame's starting culling, as in a scene that draws nothing but the rectangle.
+            Engine.Graphics.Device.RasterizerState = RasterizerState.CullCounterClockwise;
             var rectangle = Create<Rectangle>(new Vector3(-2, -1, 0));
             rectangle.Width = 4;
             rectangle.Height = 2;
@@ -366,6 +368,8 @@ public class DrawingTests(EngineFixture fixture) : IDisposable
         var colors = Colors(2, new(-1.9f, -0.9f), new(1.9f, 0.9f), new(2.1f, 0), new(0, 1.1f));
         Assert.Equal([Color.Lime, Color.Lime], colors[..2]);
         Assert.DoesNotContain(Color.Lime, colors[2..]);
+        // It draws through one effect, not a new one each frame.
+        Assert.Same(fixture.Run(() => Frame.Shader), fixture.Run(() => Frame.Shader));
         fixture.Run(() =>
         {
             rectangle.Transform.Position = new Vector3(-2, -2, 0);

@@ -5,6 +5,7 @@ using Lycoris.Core.Exception;
 using Lycoris.Core.Object;
 using Lycoris.Graphics;
 using Lycoris.Graphics.Material;
+using Lycoris.Graphics.Meshes;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Graphics.Shader;
 using Lycoris.Pipeline;
@@ -103,6 +104,11 @@ public class ModelTests(EngineFixture fixture)
         var tangents = fixture.Run(() => LoadGlb(Scene(text => text.Replace("COLOR_0", "TANGENT").Replace(factors, "".PadRight(factors.Length)))));
         var material = (BSDFMaterial)tangents[0][0].Material!;
         Assert.Equal((1f, 1f), (material.MetallicFactor, material.RoughnessFactor));
+        // Specular factors left out default to 1 as well.
+        const string specular = "\"specularFactor\":0.5,\"specularColorFactor\":[1,1,1]";
+        var defaults = fixture.Run(() => LoadGlb(Scene(text => text.Replace(specular, "".PadRight(specular.Length)))));
+        var extension = (BSDFSpecularExtension)defaults[0][1].Material!.Extensions[0];
+        Assert.Equal((1f, Vector3.One), (extension.SpecularFactor, extension.SpecularColorFactor));
 
         Color[] Lit(Vector3 light) => Draw(tangents, null, Vector3.Zero, shader =>
         {
@@ -156,12 +162,44 @@ public class ModelTests(EngineFixture fixture)
     }
 
     [Fact]
+    public void BsdfMasksWriteDepthAndEmissiveFactorsGlow()
+    {
+        // A masked blue quad in front of a blended red one, and beside them a black quad with a
+        // green emissive factor.
+        static ComplexSubMesh Quad(Vector3 at, BSDFMaterial material)
+        {
+            var quad = new ComplexSubMesh(null) { Material = material };
+            var corners = new[] { new Vector3(-1, -1, 0), new(1, -1, 0), new(-1, 1, 0), new(1, 1, 0), new(-1, 1, 0), new(1, -1, 0) };
+            quad.AddBuffer(corners.Select(corner => corner + at).ToArray(), VertexBufferType.Position);
+            return quad;
+        }
+        var quads = fixture.Run(() => new Object3D([new Mesh
+        {
+            Quad(new Vector3(0, 0, 1), new BSDFMaterial { Unlit = true, AlphaMode = BSDFShader.AlphaModeType.Mask, BaseColor = new Vector4(0, 0, 1, 1) }),
+            Quad(Vector3.Zero, new BSDFMaterial { Unlit = true, AlphaMode = BSDFShader.AlphaModeType.Blend, BaseColor = new Vector4(1, 0, 0, 1) }),
+            Quad(new Vector3(3, 0, 0), new BSDFMaterial { Unlit = true, BaseColor = new Vector4(0, 0, 0, 1), EmissiveFactor = new Vector3(0, 1, 0) }),
+        }]));
+        Assert.Equal([Color.Blue, Color.Lime], Draw(quads, null, Vector3.Zero, null, new Vector3(0, 0, 1), new Vector3(3, 0, 0)));
+    }
+
+    [Fact]
     public void TopologyCountsAndConversions()
     {
         Assert.Equal([7, 3, 7, 6, 2, 5, 5], Enum.GetValues<TopologyType>().Select(type => type.CalculatePrimitiveCount(7)));
         Assert.Equal([PrimitiveType.PointList, PrimitiveType.LineList, PrimitiveType.LineStrip, PrimitiveType.TriangleList, PrimitiveType.TriangleStrip],
             new[] { TopologyType.Points, TopologyType.LineList, TopologyType.LineStrip, TopologyType.TriangleList, TopologyType.TriangleStrip }.Select(type => type.ToPrimitiveType()));
         Assert.Throws<NotImplementedException>(() => TopologyType.TriangleFan.ToPrimitiveType());
+        // An indexed sub-mesh without a count draws as many primitives as its indices make.
+        Assert.Equal(2, fixture.Run(() =>
+        {
+            var indexed = new ComplexSubMesh(null, [0, 1, 2, 2, 1, 3]);
+            indexed.AddBuffer(new Vector3[4], VertexBufferType.Position);
+            return indexed.Primitives;
+        }));
+        // Vertices take the richest format all of them have, whatever their order.
+        var (full, uncoloured) = (new AnyVertex(Vector3.Zero, Vector2.One, Vector3.UnitZ, Color.Red), new AnyVertex(Vector3.Zero, Vector2.One, Vector3.UnitZ));
+        Assert.All([new AnyVertices([full, uncoloured, full]), new AnyVertices([uncoloured, full])],
+            vertices => Assert.Equal(AnyVertices.VertexType.VertexPositionNormalTexture, vertices.VerticesType));
     }
 
     [Theory]

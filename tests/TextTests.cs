@@ -79,6 +79,10 @@ public sealed class TextTests : IDisposable
 
             Assert.Same(Fonts.Load(MonoFont).Face, Fonts.Load(MonoFont).Face);
         });
+        // A face nobody holds any more is not kept alive by the registry.
+        var unused = fixture.Run(() => new WeakReference(Fonts.DefaultFace));
+        GC.Collect();
+        Assert.False(unused.IsAlive);
     }
 
     [Fact]

@@ -144,10 +144,12 @@ public class AnyVertices
 			case VertexType.VertexPositionNormalTexture:
 			case VertexType.VertexPositionColorNormal:
 			{
-				// Covers the texture formats from VertexPositionColorTexture to
-				// VertexPositionColorNormalTexture, which cannot be mixed with a normal-only or
-				// normal-texture vertex.
-				if (VerticesType is >= VertexType.VertexPositionColorTexture and <= VertexType.VertexPositionColorNormalTexture)
+				// A full vertex narrows to this one's format. The other texture formats, from
+				// VertexPositionColorTexture to VertexPositionNormalTexture, cannot be mixed with a
+				// normal-only or normal-texture vertex.
+				if (VerticesType == VertexType.VertexPositionColorNormalTexture)
+					VerticesType = vertexType;
+				else if (VerticesType is >= VertexType.VertexPositionColorTexture and <= VertexType.VertexPositionNormalTexture)
 					VerticesType = VertexType.VertexPosition;
 				break;
 			}

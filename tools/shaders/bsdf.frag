@@ -88,9 +88,9 @@ void main()
     float occlusion = 1.0;
     if (pbr_use_occlusion_map)
         occlusion += pbr_occlusion_strength * (texture(occlusion_texture, uv_of(occlusion_uv)).r - 1.0);
-    vec3 emissive = vec3(0.0);
+    vec3 emissive = pbr_emissive_factor;
     if (pbr_use_emissive_map)
-        emissive = pbr_emissive_factor * texture(emissive_texture, uv_of(emissive_uv)).rgb;
+        emissive *= texture(emissive_texture, uv_of(emissive_uv)).rgb;
 
     // Dielectric reflectance from the IOR, tinted and weighted by the specular extension.
     float reflectance = 0.04;

@@ -51,7 +51,7 @@ ps float pbr_occlusion_strength 1
 ps texture emissive_texture
 ps bool pbr_use_emissive_map
 ps int emissive_uv
-ps vec3 pbr_emissive_factor 1 1 1
+ps vec3 pbr_emissive_factor 0 0 0
 ps bool pbr_use_ior_ext
 ps float pbr_ior 1.5
 

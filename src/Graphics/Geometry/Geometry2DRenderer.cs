@@ -27,6 +27,8 @@ public class Geometry2DRenderer : Component, IDrawable
     private Vector2[] vertices = [];
 
     private BeShader shader = new(Engine.Graphics.CreateBasicEffect());
+
+    private VBO? vertexBuffer;
     
     /// <summary>
     /// Fills a 10 by 10 gradient: red rises with x and green with y, blue is always full, e.g.
@@ -77,22 +79,22 @@ public class Geometry2DRenderer : Component, IDrawable
     }
 
     /// <summary>
-    /// A fresh effect is built for the span on every draw, replacing the one RecalculateAll
-    /// configured.
+    /// The one effect takes the span's view and projection on every draw.
     /// </summary>
     public virtual void Draw(IRenderSpan renderSpan)
     {
-        shader = new BeShader(Engine.Graphics.CreateBasicEffect(renderSpan, null));
         shader.VertexColorEnabled = true;
         shader.BaseTexture = texture;
         shader.World = GameObject.Transform.World;
-        renderSpan.UpdateShader(shader);
+        renderSpan.UpdateShader(shader, true);
         
         // Clamp keeps edge texels from wrapping across the shape.
         renderSpan.Device.SamplerStates[0] = SamplerState.LinearClamp;
+        // The triangles wind counterclockwise on screen, which the device's default state culls.
+        renderSpan.Device.RasterizerState = RasterizerState.CullNone;
         
         Render.Frame.SetVertexBuffer(
-            VBO.Create(
+            vertexBuffer ??= VBO.Create(
                 VertexPositionColorTexture.VertexDeclaration,
                 primitiveVertices), 
             0);
@@ -131,6 +133,7 @@ public class Geometry2DRenderer : Component, IDrawable
     {
         primitiveVertices = Engine.Graphics.CreateVertices(
             vertices, Texture, Color);
+        vertexBuffer = null;
         
         shader.BaseTexture = Texture;
         shader.VertexColorEnabled = true;

@@ -174,10 +174,10 @@ public class BSDFMaterial(
             bsdfShader.OcclusionStrength = OcclusionStrength;
         }
         bsdfShader.EmissiveTexture = EmissiveTexture?.Texture;
+        bsdfShader.EmissiveFactor = EmissiveFactor;
         if (EmissiveTexture != null)
         {
             bsdfShader.EmissiveUV = EmissiveTexture.UVIndex;
-            bsdfShader.EmissiveFactor = EmissiveFactor;
         }
         bsdfShader.AlphaCutoff = AlphaCutoff;
         bsdfShader.AlphaMode = AlphaMode;
@@ -189,13 +189,12 @@ public class BSDFMaterial(
         
         switch (AlphaMode)
         {
+            // Masked pixels are either kept whole or discarded, so they draw like opaque ones.
             case BSDFShader.AlphaModeType.Opaque:
+            case BSDFShader.AlphaModeType.Mask:
                 Frame.Props.Set(BlendState.Opaque).DepthBufferWrite.Enabled = true;
             break;
-            case BSDFShader.AlphaModeType.Mask:
             case BSDFShader.AlphaModeType.Blend:
-                // Mask shares the blend path and also turns off depth writes, even though masked
-                // pixels are either kept or discarded.
                 Frame.Props.Set(BlendState.NonPremultiplied).DepthBufferWrite.Enabled = false; 
                 break;
                 default:
@@ -204,7 +203,7 @@ public class BSDFMaterial(
 
         if (DoubleSided)
         {
-            // Applied after the base rasterizer state, so it replaces the counterclockwise culling
+            // Applied after the base rasterizer state, so it replaces the clockwise culling
             // set above.
             Frame.Props.Set(CullMode.None);
         }

@@ -43,7 +43,7 @@ public class BSDFSpecularExtension(
     public class Definition
     {
         [JsonPropertyName("specularFactor")]
-        public float SpecularFactor { get; set; }
+        public float SpecularFactor { get; set; } = 1.0f;
         [JsonPropertyName("specularTexture")]
         public GltfTextureInfo? SpecularTexture { get; set; }
         [JsonPropertyName("specularColorFactor")]
@@ -61,7 +61,7 @@ public class BSDFSpecularExtension(
             {
                 Material = material,
                 SpecularFactor = SpecularFactor,
-                SpecularColorFactor = SpecularColorFactor.Vector3FromFloats(),
+                SpecularColorFactor = SpecularColorFactor?.Vector3FromFloats() ?? Vector3.One,
             };
             
             if (SpecularTexture != null)

@@ -43,8 +43,8 @@ public class ComplexSubMesh : ISubMesh
         uint[]? indices = null
     )
     {
-        // Zero means unknown, and the first position buffer added fills it in from its vertex
-        // count.
+        // Zero means unknown, and the first position buffer added fills it in from the vertex
+        // count, or the index count of an indexed mesh.
         Primitives = primitives ?? 0;
 
         IndexBuffer = indices == null
@@ -116,7 +116,7 @@ public class ComplexSubMesh : ISubMesh
         if (vertexBufferType == VertexBufferType.Position && Primitives == 0) {
             // The count uses the topology current at this moment, so set the topology before
             // adding positions, and only the first position buffer counts.
-            Primitives = TopologyType.CalculatePrimitiveCount(data.Length);
+            Primitives = TopologyType.CalculatePrimitiveCount(IndexBuffer?.Buffer.IndexCount ?? data.Length);
         }
 
         includesNormals |= vertexBufferType == VertexBufferType.Normal;

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Lycoris.Core;
 using SharpFont;
 
@@ -87,7 +88,8 @@ public static class Fonts
             internal Dictionary<int, int> UsageTracker = new();
         }
 
-        private readonly Dictionary<FontFace, RegistryEntry> register = new();
+        // Held weakly, so a face nobody uses any more leaves the registry with its glyphs.
+        private readonly ConditionalWeakTable<FontFace, RegistryEntry> register = new();
 
         internal FontGlyph? GetGlyph(FontFace fontFace, char character)
         {
@@ -105,7 +107,7 @@ public static class Fonts
             // This throws if the face was never registered or its size has no table;
             // RegisterFontFace and HandleFontSizeChange create both, so register faces through
             // Load or New first.
-            register[fontFace].GlyphRegistry[fontFace.Size][character] = glyph;
+            register.GetOrCreateValue(fontFace).GlyphRegistry[fontFace.Size][character] = glyph;
         }
 
         internal void RegisterFontFace(FontFace face)
@@ -113,7 +115,7 @@ public static class Fonts
             // The handler is attached on every call, so registering the same face twice makes each
             // size change count twice.
             face.OnSizeChange += HandleFontSizeChange;
-            if (!register.ContainsKey(face))
+            if (!register.TryGetValue(face, out _))
                 register.Add(face, new RegistryEntry());
             // Treating the starting size as a change from 0 gives the first size a usage count and
             // an empty glyph table. Size 0 itself clamps to a count of zero below.
@@ -124,7 +126,7 @@ public static class Fonts
         {
             if (oldSize == newSize)
                 return;
-            var fontfamily = register[font];
+            var fontfamily = register.GetOrCreateValue(font);
             // The usage count is per size, not per face. With two faces at size 12 the count is 2,
             // so one of them moving to 14 keeps the size-12 glyphs for the other.
             var count = fontfamily.UsageTracker.GetValueOrDefault(oldSize);
