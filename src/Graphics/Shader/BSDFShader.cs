@@ -424,9 +424,8 @@ public class BSDFShader : BasicShader
     /// </summary>
     public void ClearDebugValues()
     {
-        // DebugUVs is left unchanged here, so a UV debug view survives a call to this method.
         DebugTransmission = DebugOcclusion = DebugSpecularColor = DebugSpecular = DebugRoughness =
-            DebugMetalness = DebugEmissives = DebugNormals = DebugBase = false;
+            DebugMetalness = DebugEmissives = DebugNormals = DebugUVs = DebugBase = false;
         // DebugClearcoat is an int rather than a flag, and zero is the value treated as cleared.
         DebugClearcoat = 0;
     }

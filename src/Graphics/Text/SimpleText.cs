@@ -67,6 +67,11 @@ public class SimpleText : GameObject
         HandleFontSizeChange(fontFace, 0, 0);
     }
 
+    public override void OnDestroy()
+    {
+        fontFace.OnSizeChange -= HandleFontSizeChange;
+    }
+
     public void SetGlyphColor(int glyphIndex, Color color)
     {
         // This throws for an index outside the span. The colour is lost the next time the text or
