@@ -111,11 +111,11 @@ public class Objects
 
         // Only active roots are queued, so destroyed children, taken out of their parents, and
         // inactive roots that have left the queue are destroyed here.
-        foreach (var child in deletions.Where(o => o.Parent != null || !gameObjects.Contains(o)).ToList())
+        foreach (var deleted in deletions.Where(o => o.Parent != null || !gameObjects.Contains(o)).ToList())
         {
-            child.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
-            child.Parent?.RemoveChild(child);
-            deletions.Remove(child);
+            deleted.LifecycleAtLeast(Lifecycle.Destroyed, destroyed);
+            deleted.Parent?.RemoveChild(deleted);
+            deletions.Remove(deleted);
         }
 
         // Each root is taken from the front and, while it lives, put back at the end before its
