@@ -53,11 +53,11 @@ public class AsyncTaskManager : MainThreadHook, IAsyncTaskManager
     {
         // Swaps before draining. Pending tasks are put back into the new live queue at the end of
         // each pass.
-        ConcurrentQueue<LimitedTask> copy = tasks;
+        ConcurrentQueue<LimitedTask> draining = tasks;
         tasks = buffer;
-        buffer = copy;
+        buffer = draining;
         
-        while(copy.TryDequeue(out LimitedTask? task))
+        while(draining.TryDequeue(out LimitedTask? task))
         {
             Task genericTask = task.GenericTask;
             // Cancelled and completed tasks leave the queue for good; a faulted one throws here.
