@@ -1,5 +1,3 @@
-using Lycoris.Core;
-
 namespace Lycoris.Core.Async;
 
 public interface IAsyncResultResolverLimit
@@ -30,15 +28,15 @@ public interface IAsyncResultResolverLimit
 
     public class Timeout : IAsyncResultResolverLimit
     {
-        private readonly long timeout;
+        private readonly long deadline;
 
         public Timeout(long millis)
         {
             // The deadline is absolute: engine time at construction plus millis.
-            timeout = Engine.Time.TotalMillis + millis;
+            deadline = Engine.Time.TotalMillis + millis;
         }
 
-        public bool IsPastLimit => Engine.Time.TotalMillis >= timeout;
+        public bool IsPastLimit => Engine.Time.TotalMillis >= deadline;
     }
 
     /// <summary>
