@@ -1,4 +1,3 @@
-using Lycoris.Core.Hooks;
 using Lycoris.Graphics.Rendering;
 
 namespace Lycoris.Core.Hooks;
