@@ -11,7 +11,7 @@ internal class HookRegistrarAttribute(int order, params string[] methods) : Attr
     public string[] HookMethods { get; private set; } = methods;
     public int Order { get; init; } = order;
 
-    internal HookRegistrarAttribute(params string[] methods) : this(0, methods) {}
+    internal HookRegistrarAttribute(params string[] methods) : this(Lycoris.Discovery.Order.Default, methods) {}
 
     internal static void RegisterHooks(IEngineHooks hooks)
     {
