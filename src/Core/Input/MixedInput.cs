@@ -23,7 +23,7 @@ public class MixedInput : IInput
   /// <remarks>
   /// Returns `true` if any of the inputs it contains is currently being pressed.
   /// </remarks>
-  public bool IsPressed => inputs.Any(i => i.IsPressed == true);
+  public bool IsPressed => inputs.Any(i => i.IsPressed);
   
   /// <summary>
   /// Checks if this input is not being pressed.
@@ -31,7 +31,7 @@ public class MixedInput : IInput
   /// <remarks>
   /// Returns `true` only if all of the inputs it contains are released.
   /// </remarks>
-  public bool IsReleased => inputs.All(i => i.IsReleased == true);
+  public bool IsReleased => inputs.All(i => i.IsReleased);
   
   
   #region Preset definitions
