@@ -28,15 +28,14 @@ public class LazyFunc<T>
 
     public T Get()
     {
-        return Lycoris.Core.Exception.Exceptions.ThrowIfNull(GetOrDefault());
+        return Exceptions.ThrowIfNull(GetOrDefault());
     }
 
     public T? GetOrDefault(T? defaultValue = default)
     {
         // DateTime.Now is read for the expiry check only when a delay is in use.
-        var now = DateTime.MinValue;
         if (value != null && (refreshDelay <= 0 ||
-            (now = DateTime.Now).Subtract(lastFetch).TotalSeconds < refreshDelay))
+            DateTime.Now.Subtract(lastFetch).TotalSeconds < refreshDelay))
         {
             return value ?? defaultValue;
         }
