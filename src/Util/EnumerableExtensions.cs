@@ -46,12 +46,12 @@ public static class EnumerableExtensions
         }
         // Starts at -1 so the first item gets index 0; checked makes an index past int.MaxValue
         // throw instead of wrapping.
-        int num = -1;
+        int index = -1;
         foreach (TSource item in source) {
             checked {
-                ++num;
+                ++index;
             }
-            action(item, num);
+            action(item, index);
         }
     }
     
@@ -70,10 +70,10 @@ public static class EnumerableExtensions
             checked {
                 ++index;
             }
-            TResult val = selector(item, index);
+            TResult result = selector(item, index);
             // For non-nullable value types the result is never null, so nothing is filtered.
-            if (val != null) {
-                yield return val;
+            if (result != null) {
+                yield return result;
             }
         }
     }
@@ -87,9 +87,9 @@ public static class EnumerableExtensions
             throw new ArgumentNullException("selector");
         }
         foreach (TSource item in source) {
-            TResult val = selector(item);
-            if (val != null) {
-                yield return val;
+            TResult result = selector(item);
+            if (result != null) {
+                yield return result;
             }
         }
     }
