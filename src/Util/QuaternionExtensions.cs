@@ -8,11 +8,11 @@ public static class QuaternionExtensions
     /// <summary>
     /// Returns a copy with any given component replaced; null arguments keep the original.
     /// </summary>
-    public static Quaternion Copy(this Quaternion vector3,
+    public static Quaternion Copy(this Quaternion quaternion,
         float? x = null, float? y = null, float? z = null, float? w = null)
     {
         return new Quaternion(
-            x ?? vector3.X, y ?? vector3.Y, z ?? vector3.Z, w ?? vector3.W
+            x ?? quaternion.X, y ?? quaternion.Y, z ?? quaternion.Z, w ?? quaternion.W
         );
     }
         
