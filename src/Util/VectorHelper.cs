@@ -23,22 +23,22 @@ public static class VectorHelper
     {
         var (x, y, z) = vector;
 
-        var longestV = Math.Abs(x);
-        var redundant = x;
-        var heightV = Math.Abs(vector.Y);
+        var largestMagnitude = Math.Abs(x);
+        var largest = x;
+        var yMagnitude = Math.Abs(vector.Y);
         // Strict comparisons make ties go to the earlier axis: (2, -2, 0) gives (2, 2, 2).
-        if (heightV > longestV)
+        if (yMagnitude > largestMagnitude)
         {
-            longestV = heightV;
-            redundant = y;
+            largestMagnitude = yMagnitude;
+            largest = y;
         }
 
-        if (Math.Abs(vector.Z) > longestV)
+        if (Math.Abs(vector.Z) > largestMagnitude)
         {
-            redundant = z;
+            largest = z;
         }
 
-        return new Microsoft.Xna.Framework.Vector3(redundant, redundant, redundant);
+        return new Microsoft.Xna.Framework.Vector3(largest, largest, largest);
     }
     
     /// <summary>
@@ -48,20 +48,20 @@ public static class VectorHelper
     {
         var (x, y, z) = (vector.X, vector.Y, vector.Z);
 
-        var longestV = Math.Abs(x);
-        var redundant = x;
-        var heightV = Math.Abs(vector.Y);
-        if (heightV > longestV)
+        var largestMagnitude = Math.Abs(x);
+        var largest = x;
+        var yMagnitude = Math.Abs(vector.Y);
+        if (yMagnitude > largestMagnitude)
         {
-            longestV = heightV;
-            redundant = y;
+            largestMagnitude = yMagnitude;
+            largest = y;
         }
 
-        if (Math.Abs(vector.Z) > longestV)
+        if (Math.Abs(vector.Z) > largestMagnitude)
         {
-            redundant = z;
+            largest = z;
         }
 
-        return new Vector3(redundant, redundant, redundant);
+        return new Vector3(largest, largest, largest);
     }
 }
