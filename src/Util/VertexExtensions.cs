@@ -22,7 +22,7 @@ public static class VertexExtensions
         );
     }
     
-    public static Quaternion ToQuaternion(this Microsoft.Xna.Framework.Vector4 vector4)
+    public static Quaternion ToQuaternion(this Vector4 vector4)
     {
         // Components map straight to X, Y, Z, W with no normalization.
         return new Quaternion(vector4);
