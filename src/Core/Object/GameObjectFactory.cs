@@ -28,35 +28,32 @@ namespace Lycoris.Core.Object
         {
             // The constructor runs first. InternalConstruct then merges attributes, adds the
             // transform and calls PostConstruct.
-            T o = (T)ctor().InternalConstruct(attributes);
+            T gameObject = (T)ctor().InternalConstruct(attributes);
             // Global is mapped to an internal flag, which the public Flags setter cannot clear.
-            if (o.Attributes.GetOrDefault(GameObject.Props.Global, false))
-                o.InternalFlags |= ObjectFlags.Global;
+            if (gameObject.Attributes.GetOrDefault(GameObject.Props.Global, false))
+                gameObject.InternalFlags |= ObjectFlags.Global;
 
             
-            ObjectMetadata metadata;
-            Type type = o.GetType();
-            
-             metadata = null;
+            ObjectMetadata metadata = null;
             // Each AutoAttached field is filled: component fields get a new component on this
             // object, and game object fields get a new child. Any other field type throws.
-            foreach (FieldInfo field in Fields.FindAllWith<AutoAttachedAttribute>(type))
+            foreach (FieldInfo field in Fields.FindAllWith<AutoAttachedAttribute>(gameObject.GetType()))
             {
                 Type fieldType = field.FieldType;
                 if (fieldType.IsAssignableTo(typeof(Component)))
                 {
                     metadata?.AutoFields ?.Add(field.Name, new AutoFieldData(field.Name, field.DeclaringType, DataMemberType.Field, AutoFieldType.Component));
                     var component = (Component)Constructors.Construct(fieldType);
-                    o.AddComponent(component);
+                    gameObject.AddComponent(component);
                     // The field is set after AddComponent, so the component has already been
                     // raised to the object's stage.
-                    field.SetValue(o, component);
+                    field.SetValue(gameObject, component);
                 }
                 else if (fieldType.IsAssignableTo(typeof(GameObject)))
                 {
                     metadata?.AutoFields ?.Add(field.Name, new AutoFieldData(field.Name, field.DeclaringType, DataMemberType.Field, AutoFieldType.Object));
-                    var go = o.Instantiate(() => (GameObject)Constructors.Construct(fieldType));
-                    field.SetValue(o, go);
+                    var child = gameObject.Instantiate(() => (GameObject)Constructors.Construct(fieldType));
+                    field.SetValue(gameObject, child);
                 }
                 else
                 {
@@ -65,8 +62,8 @@ namespace Lycoris.Core.Object
             }
 
             // The object is enabled only after every auto field is filled.
-            o.Enabled = true;
-            return o;
+            gameObject.Enabled = true;
+            return gameObject;
         }
         public class Implementation : GameObjectFactory
         {
