@@ -49,10 +49,10 @@ public interface IDrawable
                 if (x is not Component cx) return y is Component ? int.MaxValue : 0;
                 if (y is not Component cy) return int.MinValue;
                 // Nearer to the current camera sorts first. A current camera must exist.
-                Vector3 cp = Engine.Cameras.Current.GameObject.Transform.WorldPosition;
-                float dx = Vector3.Distance(cp, cx.GameObject.Transform.WorldPosition);
-                float dy = Vector3.Distance(cp, cy.GameObject.Transform.WorldPosition);
-                return dx.CompareTo(dy);
+                Vector3 cameraPosition = Engine.Cameras.Current.GameObject.Transform.WorldPosition;
+                float distanceX = Vector3.Distance(cameraPosition, cx.GameObject.Transform.WorldPosition);
+                float distanceY = Vector3.Distance(cameraPosition, cy.GameObject.Transform.WorldPosition);
+                return distanceX.CompareTo(distanceY);
             }
 
             if (x.DrawLayer == DrawLayer.SpriteYSort)
