@@ -1,25 +1,13 @@
-using Lycoris.Backend.Platform.OpenGL;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace Lycoris.Graphics.Shader;
 
 /// <summary>
-/// Generic form that only applies to shaders of type T or a subclass of it.
+/// Apply returns a bool result for the given shader.
 /// </summary>
-public interface IShaderExtension<in T>: IShaderExtension where T: ShaderPrincipal
+public interface IShaderExtension
 {
-    void Apply(T shader);
-
-    bool IShaderExtension.Apply(ShaderPrincipal shader)
-    {
-        // Returns false when the shader is of another type, so a caller can try extensions on any
-        // shader without a cast.
-        if (shader is not T shaderPrincipal)
-        {
-            return false;
-        }
-
-        Apply(shaderPrincipal);
-
-        return true;
-    }
+    public string Name { get; }
+    public bool Apply(ShaderPrincipal shader);
 }
