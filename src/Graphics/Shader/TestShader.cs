@@ -42,8 +42,7 @@ public class TestShader : CustomShader
     {
         // The order World, then View, then Projection matters, because matrix multiplication is
         // not commutative.
-        var ffs = World * View;
-        worldViewProjectionParameter.SetValue(ffs * Projection);
+        worldViewProjectionParameter.SetValue(World * View * Projection);
     }
 
     private void SetupParameters()
