@@ -10,7 +10,7 @@ namespace Lycoris.Graphics.Shader;
 public class BasicShader : CustomShader
 {
     private bool textureEnabled;
-    private bool color;
+    private bool useBaseColor;
     private Matrix worldView;
     protected Matrix WorldViewProjection;
 
@@ -68,11 +68,11 @@ public class BasicShader : CustomShader
 
     public bool UseBaseColor
     {
-        get => color;
+        get => useBaseColor;
         set
         {
             useBaseColorParameter.SetValue(value);
-            color = value;
+            useBaseColor = value;
         }
     }
 
