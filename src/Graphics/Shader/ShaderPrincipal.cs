@@ -48,20 +48,20 @@ public abstract class ShaderPrincipal : GLShader, IEffectMatrices
     public void ApplyExtension(IShaderExtension extension)
     {
         if (extension.Apply(this))
-            extensionParameters.Add(extension.Name);
+            appliedExtensions.Add(extension.Name);
     }
 
     public void ClearExtensions()
     {
         // Every recorded name must have an entry in ExtensionParameterMap, or this lookup throws.
-        foreach (var parameter in extensionParameters)
-            ExtensionParameterMap[parameter].SetValue(false);
+        foreach (var extensionName in appliedExtensions)
+            ExtensionParameterMap[extensionName].SetValue(false);
         
-        extensionParameters.Clear();
+        appliedExtensions.Clear();
     }
     
     protected readonly Dictionary<string, Parameter> ExtensionParameterMap = new();
-    private readonly HashSet<string> extensionParameters = new();
+    private readonly HashSet<string> appliedExtensions = new();
 
     protected ShaderPrincipal(byte[] bytecode, int technique = 0)
         : this(Engine.Graphics, bytecode, technique) {}
