@@ -76,9 +76,9 @@ public class SimpleMaterial(string? name = null) : IMaterial
     /// <summary>
     /// The incoming shader must be a BeShader or the cast throws; the same object comes back.
     /// </summary>
-    public ShaderPrincipal Apply(ShaderPrincipal shader2)
+    public ShaderPrincipal Apply(ShaderPrincipal shaderPrincipal)
     {
-        var shader = (BeShader)shader2;
+        var shader = (BeShader)shaderPrincipal;
 
         shader.AmbientLightColor = AmbientColor;
         shader.DiffuseColor = DiffuseColor;
