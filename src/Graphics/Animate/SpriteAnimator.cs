@@ -60,9 +60,9 @@ public class SpriteAnimator : Component
         if (Animation == animation)
             return;
 
-        var animation2 = Animations[ThrowIfNull(animation)];
+        var newAnimation = Animations[ThrowIfNull(animation)];
         this.animation = animation;
-        animationSpan = animation2.CreateSpan();
+        animationSpan = newAnimation.CreateSpan();
         animationSpan.Repeat = repeat ?? Repeat;
     }
 
@@ -73,9 +73,9 @@ public class SpriteAnimator : Component
     {
         if (this.animation != animation)
         {
-            var animation2 = Animations[ThrowIfNull(animation)];
+            var newAnimation = Animations[ThrowIfNull(animation)];
             this.animation = animation;
-            animationSpan = animation2.CreateSpan();
+            animationSpan = newAnimation.CreateSpan();
         }
 
         ThrowIfNull(animationSpan).SetFrame(frame);
