@@ -93,13 +93,13 @@ public static class Fonts
 
         internal FontGlyph? GetGlyph(FontFace fontFace, char character)
         {
-            if (!register.TryGetValue(fontFace, out var family))
+            if (!register.TryGetValue(fontFace, out var entry))
                 return null;
             // A null from here means the glyph has not been rasterised at this size yet, not that
             // the character is missing from the font.
-            if (!family.GlyphRegistry.TryGetValue(fontFace.Size, out var registry))
+            if (!entry.GlyphRegistry.TryGetValue(fontFace.Size, out var glyphs))
                 return null;
-            return registry.GetValueOrDefault(character);
+            return glyphs.GetValueOrDefault(character);
         }
 
         internal void RegisterGlyph(FontFace fontFace, char character, FontGlyph glyph)
@@ -126,20 +126,20 @@ public static class Fonts
         {
             if (oldSize == newSize)
                 return;
-            var fontfamily = register.GetOrCreateValue(font);
+            var entry = register.GetOrCreateValue(font);
             // The usage count is per size, not per face. With two faces at size 12 the count is 2,
             // so one of them moving to 14 keeps the size-12 glyphs for the other.
-            var count = fontfamily.UsageTracker.GetValueOrDefault(oldSize);
+            var count = entry.UsageTracker.GetValueOrDefault(oldSize);
             count = Math.Max(count - 1, 0);
-            fontfamily.UsageTracker[oldSize] = count;
+            entry.UsageTracker[oldSize] = count;
             // Cached glyphs for a size are dropped once no registered face uses it. Clamping at
             // zero keeps a size that was never counted from going negative.
             if (count == 0)
-                fontfamily.GlyphRegistry.Remove(oldSize);
+                entry.GlyphRegistry.Remove(oldSize);
 
-            fontfamily.UsageTracker[newSize] = fontfamily.UsageTracker.GetValueOrDefault(newSize) + 1;
-            if (!fontfamily.GlyphRegistry.ContainsKey(newSize))
-                fontfamily.GlyphRegistry[newSize] = new();
+            entry.UsageTracker[newSize] = entry.UsageTracker.GetValueOrDefault(newSize) + 1;
+            if (!entry.GlyphRegistry.ContainsKey(newSize))
+                entry.GlyphRegistry[newSize] = new();
         }
     }
 }
