@@ -8,7 +8,7 @@ namespace Lycoris.Graphics.Animate;
 internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : IKeyFrame
 {
     private int frameIndex;
-    private float accumulativeTime = animation.KeyFrames.Select(k => k.Duration).FirstOrDefault();
+    private float frameTimeLeft = animation.KeyFrames.Select(k => k.Duration).FirstOrDefault();
     private readonly List<T> keyframes = animation.KeyFrames;
 
     public Animation<T> Animation { get; } = animation;
@@ -22,12 +22,12 @@ internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : I
     /// Seconds until the current frame ends measured from the animation start, e.g. durations 0.2
     /// and 0.3 with 0.1 left on frame 1 give 0.4.
     /// </summary>
-    public float AnimationTime => keyframes.Slice(0, frameIndex + 1).Sum(t => t.Duration) - accumulativeTime;
+    public float AnimationTime => keyframes.Slice(0, frameIndex + 1).Sum(t => t.Duration) - frameTimeLeft;
 
     public void Reset()
     {
         frameIndex = 0;
-        accumulativeTime = keyframes.Select(k => k.Duration).FirstOrDefault();
+        frameTimeLeft = keyframes.Select(k => k.Duration).FirstOrDefault();
         FinishedOnce = false;
     }
 
@@ -56,30 +56,30 @@ internal class AnimationSpan<T>(Animation<T> animation, bool repeat) where T : I
         if (Animation.SetTime is { } setTime)
         {
             frameIndex = -1;
-            accumulativeTime = -setTime;
+            frameTimeLeft = -setTime;
         }
         else
         {
             // Clamps the leftover to the frame duration, so a shortened frame can't carry extra
             // time.
-            accumulativeTime =
-                Math.Min(keyframe.Duration, accumulativeTime) - deltaTime.DeltaSeconds;
+            frameTimeLeft =
+                Math.Min(keyframe.Duration, frameTimeLeft) - deltaTime.DeltaSeconds;
         }
         
-        if (accumulativeTime > 0)
+        if (frameTimeLeft > 0)
             return keyframe;
         
         if (Repeat && frameIndex + 1 >= keyframes.Count)
             frameIndex = -1;
         
         // Large steps can skip several frames, carrying any overshoot into the next one.
-        while (accumulativeTime <= 0 && frameIndex + 1 < keyframes.Count)
+        while (frameTimeLeft <= 0 && frameIndex + 1 < keyframes.Count)
         {
-            accumulativeTime = keyframes[++frameIndex].Duration + accumulativeTime;
+            frameTimeLeft = keyframes[++frameIndex].Duration + frameTimeLeft;
         }
         
         // Once set, this stays true until Reset.
-        FinishedOnce = Finished || accumulativeTime <= 0;
+        FinishedOnce = Finished || frameTimeLeft <= 0;
         return keyframes[frameIndex];
     }
 }
