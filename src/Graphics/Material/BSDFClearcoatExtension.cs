@@ -5,8 +5,7 @@ using Lycoris.Pipeline.Gtlf;
 
 namespace Lycoris.Graphics.Material;
 
-public class BSDFClearcoatExtension(
-) : IMaterialExtension<BSDFShader>
+public class BSDFClearcoatExtension : IMaterialExtension<BSDFShader>
 {
     public const string ExtensionName = "KHR_materials_clearcoat";
 

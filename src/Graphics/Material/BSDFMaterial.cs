@@ -10,9 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Lycoris.Graphics.Material;
 
 [DebuggerDisplay("{"+nameof(DebugDisplayString)+"}")]
-public class BSDFMaterial(
-
-) : IMaterial
+public class BSDFMaterial : IMaterial
 {
     private Vector3 baseColorV3;
     

@@ -7,8 +7,7 @@ using Microsoft.Xna.Framework;
 
 namespace Lycoris.Graphics.Material;
 
-public class BSDFSpecularExtension(
-) : IMaterialExtension<BSDFShader>
+public class BSDFSpecularExtension : IMaterialExtension<BSDFShader>
 {
     public const string ExtensionName = "KHR_materials_specular";
     

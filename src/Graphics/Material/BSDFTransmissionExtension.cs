@@ -4,8 +4,7 @@ using Lycoris.Pipeline.Gtlf;
 
 namespace Lycoris.Graphics.Material;
 
-public class BSDFTransmissionExtension(
-) : IMaterialExtension<BSDFShader>
+public class BSDFTransmissionExtension : IMaterialExtension<BSDFShader>
 {
     public const string ExtensionName = "KHR_materials_transmission";
     
