@@ -122,10 +122,10 @@ public class Object3D : MeshCollection
 				continue;
 			}
 
-			var d = subMesh.Material?.DrawOrder ?? 0;
+			var drawOrder = subMesh.Material?.DrawOrder ?? 0;
 			// Fast path: a draw order not below the last entry is appended without a scan.
 			var lastDrawOrder = sortedSubMeshes[^1].subMesh.Material?.DrawOrder ?? 0;
-			if (d >= lastDrawOrder)
+			if (drawOrder >= lastDrawOrder)
 			{
 				sortedSubMeshes.Add((subMesh, mesh));
 				continue;
@@ -134,11 +134,10 @@ public class Object3D : MeshCollection
 			var i = 0;
 			for (; i < sortedSubMeshes.Count; i++)
 			{
-				var subMesh2 = sortedSubMeshes[i].subMesh;
-				var drawOrder2 = subMesh2.Material?.DrawOrder ?? 0;
+				var otherDrawOrder = sortedSubMeshes[i].subMesh.Material?.DrawOrder ?? 0;
 				// Strict less-than puts the new entry after all entries of equal draw order. With
 				// orders [0,2,2,5] and a new 2, it goes at index 3.
-				if (d < drawOrder2)
+				if (drawOrder < otherDrawOrder)
 				{
 					break;
 				}
