@@ -82,12 +82,12 @@ public class SpriteSheet : IResource
 
 	public override bool Equals(object? obj)
 	{
-		return obj is SpriteSheet textureEqualizer && Equals(textureEqualizer);
+		return obj is SpriteSheet spriteSheet && Equals(spriteSheet);
 	}
 
 	public override int GetHashCode()
 	{
-		return System.HashCode.Combine(Texture, Regions);
+		return HashCode.Combine(Texture, Regions);
 	}
 
 	/// <summary>
