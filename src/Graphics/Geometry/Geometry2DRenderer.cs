@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Backend;
 using Render = Lycoris.Backend.Render;
-using Lycoris.Backend.Platform.OpenGL;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Core;
 using Lycoris.Core.Object;
@@ -39,7 +38,7 @@ public class Geometry2DRenderer : Component, IDrawable
         var width = 10;
         var height = 10;
         var texture = new Texture2D(Engine.Graphics.Device, width, height);
-        var data = new Color[10 * 10];
+        var data = new Color[width * height];
 
         var i = 0;
         for (var y = 0; y < height; y++)
@@ -99,7 +98,7 @@ public class Geometry2DRenderer : Component, IDrawable
                 primitiveVertices), 
             0);
 
-        Render.Frame.Shader = (GLShader)shader;
+        Render.Frame.Shader = shader;
         // One triangle per three vertices; a count that isn't a multiple of three drops the
         // leftovers.
         Render.Frame.DrawElements(GLPrimitiveType.Triangles, primitiveVertices.Length / 3);
