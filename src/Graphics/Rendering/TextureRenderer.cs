@@ -222,7 +222,7 @@ public class TextureRenderer : AbstractRenderer
 
         // This parameter is set by name; the indexer ignores it if the shader has no such
         // parameter.
-        Shader["pbr_alpha_mode"] = 2;
+        Shader["pbr_alpha_mode"] = (int)BSDFShader.AlphaModeType.Blend;
         Frame.Shader = Shader;
         Frame.Props.Set(RasterizerState.CullNone);
         Frame.Props.Set(BlendState.NonPremultiplied);
