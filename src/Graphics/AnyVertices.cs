@@ -159,7 +159,7 @@ public class AnyVertices
 	/// <summary>
 	/// Any object not matched here, including a plain VertexPosition, maps to VertexPosition.
 	/// </summary>
-	private static VertexType VertexTypeFromObjectType(object obj) => obj switch
+	private static VertexType VertexTypeFromObjectType(object vertex) => vertex switch
 	{
 		VertexPositionColorNormalTexture => VertexType.VertexPositionColorNormalTexture,
 		VertexPositionNormalTexture => VertexType.VertexPositionNormalTexture,
