@@ -89,7 +89,7 @@ internal class Graphics : GraphicsApi
 		// descending order.
 		var drawables = engine.ObjectsInternal.FindAll<GameObject>()
 			.Where(go => !go.Hidden)
-			.SelectMany(obj => obj.Drawables)
+			.SelectMany(go => go.Drawables)
 			.Where(d => !camera.HiddenLayers.Contains(d.DrawLayer))
 			.OrderDescending(IDrawable.Comparer);
 
