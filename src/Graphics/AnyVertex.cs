@@ -1,8 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using VertexPositionColor = Microsoft.Xna.Framework.Graphics.VertexPositionColor;
-using VertexPositionNormalTexture = Microsoft.Xna.Framework.Graphics.VertexPositionNormalTexture;
-using VertexPositionTexture = Microsoft.Xna.Framework.Graphics.VertexPositionTexture;
 
 namespace Lycoris.Graphics;
 public class AnyVertex
