@@ -22,7 +22,7 @@ public class CellSprite(SpriteSheet spriteSheet) : Sprite
 	}
 
 	public override string? Path => SpriteSheet.Path;
-	public override Core.Size Size => Region.Size;
+	public override Size Size => Region.Size;
 
 	/// <summary>
 	/// Stays at 0 for a sheet with no regions, never -1.

@@ -115,7 +115,7 @@ public abstract class GraphicsApi
 	/// <summary>
 	/// Set the Width and Height of the window to the given size.
 	/// </summary>
-	public void SetWindowSize(Core.Size size) => SetWindowSize(size.Width, size.Height);
+	public void SetWindowSize(Size size) => SetWindowSize(size.Width, size.Height);
 
 	/// <summary>
 	/// Set the Width and Height of the window to the given arguments.
