@@ -62,9 +62,8 @@ public class MeshRenderer : AbstractRenderer
             // this one.
             Shader.ClearExtensions();
 
-            var meshMatrix = mesh.Transform;
             // The mesh's local transform comes first, then the object's world transform.
-            Shader.World = meshMatrix * GameObject.Transform.World;
+            Shader.World = mesh.Transform * GameObject.Transform.World;
 
             Frame.Shader = subMesh.Apply(Shader);
             // The renderer's own props are applied after the defaults, so they override them.
