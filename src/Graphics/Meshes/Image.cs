@@ -1,8 +1,0 @@
-using System.Collections.Concurrent;
-using System.Text.Json.Serialization;
-
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-
-
-namespace Lycoris.Graphics.Meshes;

@@ -1,5 +1,0 @@
-using Microsoft.Xna.Framework;
-
-using Lycoris.Core.Exception;
-
-namespace Lycoris.Graphics.Meshes;
