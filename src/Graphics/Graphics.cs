@@ -6,7 +6,6 @@ using Lycoris.Core.Object;
 using Lycoris.Graphics.Shader;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Color = Microsoft.Xna.Framework.Color;
 using IDrawable = Lycoris.Core.Object.IDrawable;
 
 namespace Lycoris.Graphics;

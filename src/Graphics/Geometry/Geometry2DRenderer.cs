@@ -7,7 +7,6 @@ using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Core;
 using Lycoris.Core.Object;
 using Lycoris.Graphics.Shader;
-using Color = Microsoft.Xna.Framework.Color;
 using IDrawable = Lycoris.Core.Object.IDrawable;
 
 namespace Lycoris.Graphics.Geometry;
