@@ -1,7 +1,7 @@
 namespace Lycoris.Graphics.Meshes;
 
 /// <summary>
-/// Represents the types of vertices in a <see cref="GraphicsBuffer"/>.
+/// Represents the types of vertices in a <see cref="Lycoris.Backend.VBO"/>.
 /// </summary>
 public enum VertexBufferType
 {
