@@ -126,7 +126,7 @@ internal class TextureGLHelper
 	}
 
 	private static readonly Type ImageResultType = LycorisDeps.Type(LyBackend.Dependencies.MonoGame, "ImageResult");
-	private static readonly StaticMethod ImageResultCtor = Methods.FindStatic(ImageResultType, "FromStream");
+	private static readonly StaticMethod ImageResultFromStreamMethod = Methods.FindStatic(ImageResultType, "FromStream");
 	private static readonly PropertyInfo ImageResultWidthProp = Properties.Find(ImageResultType, "Width");
 	private static readonly PropertyInfo ImageResultHeightProp = Properties.Find(ImageResultType, "Height");
 	private static readonly PropertyInfo ImageResultDataProp = Properties.Find(ImageResultType, "Data");
@@ -135,7 +135,7 @@ internal class TextureGLHelper
 	{
 		const int requestComponents = 4;
 		// Requests 4 components per pixel, so Data holds Width*Height*4 bytes.
-		var result = ImageResultCtor.Invoke(stream, requestComponents);
+		var result = ImageResultFromStreamMethod.Invoke(stream, requestComponents);
 		return new ImageResult
 		{
 			Width = Properties.Read<int>(result, ImageResultWidthProp),
