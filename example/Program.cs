@@ -7,7 +7,7 @@ using Lycoris.Graphics.Rendering;
 using Lycoris.Graphics.Shader;
 using Lycoris.Graphics.Text;
 using Lycoris.Pipeline;
-using Lycoris.Pipeline.Gtlf;
+using Lycoris.Pipeline.Gltf;
 using Lycoris.Test;
 using Microsoft.Xna.Framework;
 

@@ -9,7 +9,7 @@ using Lycoris.Graphics.Meshes;
 using Lycoris.Graphics.Rendering;
 using Lycoris.Graphics.Shader;
 using Lycoris.Pipeline;
-using Lycoris.Pipeline.Gtlf;
+using Lycoris.Pipeline.Gltf;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;

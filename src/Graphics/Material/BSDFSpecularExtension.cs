@@ -1,7 +1,7 @@
 using System.Reflection.Metadata.Ecma335;
 using System.Text.Json.Serialization;
 using Lycoris.Graphics.Shader;
-using Lycoris.Pipeline.Gtlf;
+using Lycoris.Pipeline.Gltf;
 using Lycoris.Util;
 using Microsoft.Xna.Framework;
 

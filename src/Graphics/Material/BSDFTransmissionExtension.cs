@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 using Lycoris.Graphics.Shader;
-using Lycoris.Pipeline.Gtlf;
+using Lycoris.Pipeline.Gltf;
 
 namespace Lycoris.Graphics.Material;
 

@@ -4,7 +4,7 @@ using Lycoris.Graphics.Rendering;
 using Microsoft.Xna.Framework;
 using Color = Microsoft.Xna.Framework.Color;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Converts per-element byte slices from an accessor into engine arrays; each slice holds one
@@ -16,7 +16,7 @@ public static class GltfBinDataConverter
     /// One index per slice, read from the slice start; a slice shorter than the data type's size
     /// throws.
     /// </summary>
-    public static uint[] ToIndices(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.UnsignedInt)
+    public static uint[] ToIndices(Memory<byte>[] data, GltfDataType dataType = GltfDataType.UnsignedInt)
     {
         uint[] indices = new uint[data.Length];
         for (int i = 0; i < data.Length; i++)
@@ -31,7 +31,7 @@ public static class GltfBinDataConverter
     /// valueCount of 3 gives opaque colours with alpha forced to 1; with 4 the fourth component is
     /// used as alpha, so valueCount must be at least 3.
     /// </summary>
-    public static Color[] ToColorArray(Memory<byte>[] data, int valueCount, GtlfDataType dataType = GtlfDataType.UnsignedInt)
+    public static Color[] ToColorArray(Memory<byte>[] data, int valueCount, GltfDataType dataType = GltfDataType.UnsignedInt)
     {
         Color[] colors = new Color[data.Length];
         int size = dataType.Size();
@@ -53,7 +53,7 @@ public static class GltfBinDataConverter
     /// <summary>
     /// Each slice must hold four components of the data type, e.g. 16 bytes for floats.
     /// </summary>
-    public static Vector4[] ToVec4Array(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.Float)
+    public static Vector4[] ToVec4Array(Memory<byte>[] data, GltfDataType dataType = GltfDataType.Float)
     {
         Vector4[] vectors = new Vector4[data.Length];
         int size = dataType.Size();
@@ -70,7 +70,7 @@ public static class GltfBinDataConverter
         return vectors;
     }
     
-    public static Vector3[] ToVec3Array(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.Float)
+    public static Vector3[] ToVec3Array(Memory<byte>[] data, GltfDataType dataType = GltfDataType.Float)
     {
         Vector3[] vectors = new Vector3[data.Length];
         int size = dataType.Size();
@@ -87,7 +87,7 @@ public static class GltfBinDataConverter
         return vectors;
     }
     
-    public static Vector2[] ToVec2Array(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.Float)
+    public static Vector2[] ToVec2Array(Memory<byte>[] data, GltfDataType dataType = GltfDataType.Float)
     {
         Vector2[] vectors = new Vector2[data.Length];
         int size = dataType.Size();
@@ -108,9 +108,9 @@ public static class GltfBinDataConverter
     /// Same conversion as ToVec3Array, wrapped so the result carries its description for the mesh
     /// buffers.
     /// </summary>
-    public static DescribedVec3Array ToDescribedVec3Array(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.Float) =>
+    public static DescribedVec3Array ToDescribedVec3Array(Memory<byte>[] data, GltfDataType dataType = GltfDataType.Float) =>
         new DescribedVec3Array(ToVec3Array(data, dataType));
     
-    public static DescribedVec2Array ToDescribedVec2Array(Memory<byte>[] data, GtlfDataType dataType = GtlfDataType.Float) =>
+    public static DescribedVec2Array ToDescribedVec2Array(Memory<byte>[] data, GltfDataType dataType = GltfDataType.Float) =>
         new DescribedVec2Array(ToVec2Array(data, dataType));
 }

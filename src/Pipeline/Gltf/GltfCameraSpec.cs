@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Type names which of Orthographic or Perspective holds the settings.

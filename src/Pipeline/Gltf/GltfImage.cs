@@ -6,7 +6,7 @@ using Lycoris.Core.Exception;
 using Lycoris.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 public class GltfImage
 {

@@ -6,7 +6,7 @@ using Lycoris.Core.Exception;
 using Lycoris.Graphics.Rendering;
 using Microsoft.Xna.Framework;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Reads glTF accessor data into one byte slice per element, then converts those slices to typed
@@ -32,7 +32,7 @@ public class GltfAccessor
     [JsonPropertyName("byteOffset")]
     public int ByteOffset { get; set; }
     [JsonPropertyName("componentType")]
-    public GtlfDataType ComponentType { get; set; }
+    public GltfDataType ComponentType { get; set; }
     [JsonPropertyName("normalized")]
     public bool Normalized { get; set; }
     [JsonPropertyName("count")]
@@ -153,7 +153,7 @@ public class GltfAccessor
             [JsonPropertyName("byteOffset")] 
             public int ByteOffset { get; set; }
             [JsonPropertyName("componentType")]
-            public GtlfDataType ComponentType { get; set; }
+            public GltfDataType ComponentType { get; set; }
             [JsonPropertyName("extensions")]
             public GltfExtensions? Extensions { get; set; }
             [JsonPropertyName("extras")]

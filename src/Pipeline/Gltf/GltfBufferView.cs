@@ -1,7 +1,7 @@
 using System.Text.Json.Serialization;
 using Lycoris.Backend.Platform.OpenGL.Enumeration;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// A buffer either points at external data through URI or, when URI is null, takes its bytes from

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 public class GltfAnimation
 {

@@ -3,7 +3,7 @@ using Lycoris.Backend.Platform.OpenGL.Enumeration;
 using Lycoris.Graphics.Meshes;
 using Lycoris.Graphics.Rendering;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Primitives must be present in the JSON; it is left null otherwise.

@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Every field is optional here; presence of the version is not checked.

@@ -1,6 +1,6 @@
 using System.Text.Json;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Keeps extension values as raw parsed JSON, keyed by extension name.

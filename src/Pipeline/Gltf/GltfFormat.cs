@@ -9,7 +9,7 @@ using Lycoris.Physics;
 using Lycoris.Util;
 using Microsoft.Xna.Framework;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 public class GltfJsonFragment : IDisposable
 {
@@ -87,7 +87,7 @@ public class GltfJsonFragment : IDisposable
   /// Converts the data type to its byte size and reads that many elements from the given buffer
   /// view.
   /// </summary>
-  public Memory<byte>[] ReadFromBuffer(int index, int offset, int number, GtlfDataType dataType)
+  public Memory<byte>[] ReadFromBuffer(int index, int offset, int number, GltfDataType dataType)
   {
     return ReadFromBuffer(index, offset, number, dataType.Size());
   }

@@ -4,7 +4,7 @@ using Lycoris.Graphics;
 using Lycoris.Graphics.Material;
 using Lycoris.Graphics.Rendering;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Caches loaded materials, textures and images by glTF index; it is safe to use from several

@@ -1,9 +1,9 @@
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Values follow the OpenGL component type codes used by glTF accessors.
 /// </summary>
-public enum GtlfDataType
+public enum GltfDataType
 {
     Byte = 0x1400,
     UnsignedByte = 0x1401,

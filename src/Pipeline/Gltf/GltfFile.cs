@@ -8,7 +8,7 @@ using Lycoris.Graphics.Rendering;
 using Lycoris.Util;
 using Microsoft.Xna.Framework;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Reads the binary glTF layout: a 12-byte header, then a JSON chunk, an optional binary chunk and

@@ -2,7 +2,7 @@ using System.Text.Json.Serialization;
 using Lycoris.Core.Exception;
 using Lycoris.Graphics;
 
-namespace Lycoris.Pipeline.Gtlf;
+namespace Lycoris.Pipeline.Gltf;
 
 /// <summary>
 /// Source is required for loading; Sampler may be left out.
