@@ -79,11 +79,11 @@ public class GltfFile
 
         List<Mesh> meshes = new List<Mesh>();
         // Starts from the root nodes of the chosen scene, or scene 0 when the file names none.
-        Stack<GtlfNode> nodesStack = new Stack<GtlfNode>(json.Scenes[json.Scene ?? 0].Nodes.Select(index => json.Nodes[index]));
+        Stack<GltfNode> nodesStack = new Stack<GltfNode>(json.Scenes[json.Scene ?? 0].Nodes.Select(index => json.Nodes[index]));
 
         // Object3D Parsing
         GltfAtlas atlas = new GltfAtlas();
-        while (nodesStack.TryPop(out GtlfNode? node))
+        while (nodesStack.TryPop(out GltfNode? node))
         {
             // Every node gets a Mesh so its transform can pass to children, but only nodes with a
             // mesh are added to the result.
@@ -139,7 +139,7 @@ public class GltfFile
                 foreach (GltfPrimitive prim in mesh.Primitives)
                 {
                     // Material
-                    GtlfMaterial? material = prim.Material == null ? null : json.Materials[prim.Material.Value];
+                    GltfMaterial? material = prim.Material == null ? null : json.Materials[prim.Material.Value];
                     
                     // Indices
                     GltfAccessor? indicesAccessor = prim.Indices == null ? null : json.Accessors[prim.Indices.Value];
@@ -203,7 +203,7 @@ public class GltfFile
 
             // Children are pushed after the parent is built, so each child always sees its
             // parent's final transform.
-            foreach (GtlfNode child in node.Children.Select(index => json.Nodes[index]))
+            foreach (GltfNode child in node.Children.Select(index => json.Nodes[index]))
             {
                 child.parent = current;
                 nodesStack.Push(child);

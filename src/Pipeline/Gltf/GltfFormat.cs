@@ -46,7 +46,7 @@ public class GltfJsonFragment : IDisposable
 
   // materials
   [JsonPropertyName("materials")]
-  public List<GtlfMaterial> Materials { get; set; } = [];
+  public List<GltfMaterial> Materials { get; set; } = [];
 
   // meshes
   [JsonPropertyName("meshes")]
@@ -54,11 +54,11 @@ public class GltfJsonFragment : IDisposable
 
   // nodes
   [JsonPropertyName("nodes")]
-  public List<GtlfNode> Nodes { get; set; } = [];
+  public List<GltfNode> Nodes { get; set; } = [];
 
   // samplers
   [JsonPropertyName("samplers")]
-  public List<GtlfSampler> Samplers { get; set; } = [];
+  public List<GltfSampler> Samplers { get; set; } = [];
   
   [JsonPropertyName("scene")]
   public int? Scene { get; set; }
@@ -69,7 +69,7 @@ public class GltfJsonFragment : IDisposable
 
   // skins
   [JsonPropertyName("skins")]
-  public List<GtlfSkin> Skins { get; set; } = [];
+  public List<GltfSkin> Skins { get; set; } = [];
   
 
   // textures
@@ -187,7 +187,7 @@ public class GltfTextureInfo
   }
 }
 
-public class GtlfMaterial
+public class GltfMaterial
 {
   [JsonPropertyName("name")]
   public string? Name { get; set; }
@@ -330,7 +330,7 @@ public class GtlfMaterial
 }
 
 
-public class GtlfNode
+public class GltfNode
 {
   public Mesh? parent;
 
@@ -368,9 +368,9 @@ public class GtlfNode
   /// Returns this node followed by all of its descendants, depth first in child order. A node
   /// reachable twice is listed twice, and a cycle in Children recurses without end.
   /// </summary>
-  public List<GtlfNode> AllNodes(GltfJsonFragment json)
+  public List<GltfNode> AllNodes(GltfJsonFragment json)
   {
-    var res = new List<GtlfNode> { this };
+    var res = new List<GltfNode> { this };
     // Children defaults to an empty list, but an explicit JSON null makes this throw.
     foreach (var child in Children!)
     {
@@ -381,7 +381,7 @@ public class GtlfNode
   }
 }
 
-public class GtlfSampler
+public class GltfSampler
 {
   /// <summary>
   /// Filters default to Linear and wraps to Repeat when the file does not give them.
@@ -427,7 +427,7 @@ public class GltfScene
   public object? Extras { get; set; }
 }
 
-public class GtlfSkin
+public class GltfSkin
 {
   [JsonPropertyName("inverseBindMatrices")]
   public int? InverseBindMatrices { get; set; }
