@@ -44,7 +44,7 @@ public class ObjFile
 		// This maps each distinct position/uv/normal triple to one output vertex index, so shared
 		// corners are emitted once per sub-mesh. It is cleared with each new sub-mesh because
 		// indices are local to the vertex list.
-		Dictionary<FaceVertex, uint> dictionary = new Dictionary<FaceVertex, uint>();
+		Dictionary<FaceVertex, uint> vertexIndices = new Dictionary<FaceVertex, uint>();
 		List<AnyVertex> vertices = new List<AnyVertex>();
 		List<uint> indices = new List<uint>();
 		int primitives = 0;
@@ -56,7 +56,7 @@ public class ObjFile
 			// ToArray already copied them.
 			vertices = new List<AnyVertex>();
 			indices.Clear();
-			dictionary.Clear();
+			vertexIndices.Clear();
 			primitives = 0;
 			material = null;
 		};
@@ -66,15 +66,15 @@ public class ObjFile
 			ResetLocals();
 			return result;
 		}
-		List<Mesh> list = new List<Mesh>();
+		List<Mesh> meshes = new List<Mesh>();
 		Mesh mesh = new Mesh();
 		MaterialCollection materialCollection = new MaterialCollection();
 		try
 		{
-			Command commAd;
-			while ((commAd = ConsumeCommand(stream)) != Command.EndOfFile)
+			Command command;
+			while ((command = ConsumeCommand(stream)) != Command.EndOfFile)
 			{
-				CommandType commandType = commAd.CommandType;
+				CommandType commandType = command.CommandType;
 				// This relies on the enum order: every type up to Face is a geometry command
 				// handled by the switch.
 				if (commandType <= CommandType.Face)
@@ -82,41 +82,41 @@ public class ObjFile
 					switch (commandType)
 					{
 						case CommandType.Vertex:
-							vertexPosition.Add(commAd.Vector3());
+							vertexPosition.Add(command.Vector3());
 							break;
 						case CommandType.VertexNormal:
-							vertexNormals.Add(commAd.Vector3());
+							vertexNormals.Add(command.Vector3());
 							break;
 						case CommandType.VertexTexture:
 							// OBJ's v runs up from the bottom of the image and a texture's rows down from
 							// the top, so (u, v) is kept as (u, 1 - v).
-							vertexUVs.Add(commAd.Vector2() * new Vector2(1, -1) + Vector2.UnitY);
+							vertexUVs.Add(command.Vector2() * new Vector2(1, -1) + Vector2.UnitY);
 							break;
 						case CommandType.Face:
 							{
-								List<uint> list2 = new List<uint>();
-								for (int i = 0; i < commAd.Args; i++)
+								List<uint> corners = new List<uint>();
+								for (int i = 0; i < command.Args; i++)
 								{
-									FaceVertex faceVertex = commAd.FaceVertex(i);
-									if (!dictionary.TryGetValue(faceVertex, out var value))
+									FaceVertex faceVertex = command.FaceVertex(i);
+									if (!vertexIndices.TryGetValue(faceVertex, out var value))
 									{
 										value = (uint)vertices.Count;
 										// The position, uv and normal lists are never reset, so
 										// indices stay global to the whole file, as the format
 										// requires.
 										vertices.Add(faceVertex.ToAnyVertex(vertexPosition, vertexUVs, vertexNormals));
-										dictionary[faceVertex] = value;
+										vertexIndices[faceVertex] = value;
 									}
-									list2.Add(value);
+									corners.Add(value);
 								}
 								// Fan triangulation: a polygon with n corners gives n-2 triangles
 								// that all share corner 0. For example, "f 1 2 3 4" gives (1,2,3)
 								// and (1,3,4). Faces with fewer than three corners add nothing.
-								for (int j = 1; j <= list2.Count - 2; j++)
+								for (int j = 1; j <= corners.Count - 2; j++)
 								{
-									indices.Add(list2[0]);
-									indices.Add(list2[j]);
-									indices.Add(list2[j + 1]);
+									indices.Add(corners[0]);
+									indices.Add(corners[j]);
+									indices.Add(corners[j + 1]);
 									primitives++;
 								}
 								break;
@@ -128,8 +128,8 @@ public class ObjFile
 				else if (commandType == CommandType.MaterialLib)
 				{
 					// The library must appear before the usemtl that names it; otherwise the
-					// lookup on 511 has nothing to find.
-					materialCollection.Merge(Lycoris.Core.Resources.LoadMaterialCollection(commAd.String().Replace("./", "")));
+					// usemtl lookup has nothing to find.
+					materialCollection.Merge(Lycoris.Core.Resources.LoadMaterialCollection(command.String().Replace("./", "")));
 				}
 				else if (commandType == CommandType.UseMaterial)
 				{
@@ -138,16 +138,16 @@ public class ObjFile
 					{
 						mesh.Add(subMesh);
 					}
-					string text = commAd.String();
-					int index = text.IndexOf(':');
+					string materialName = command.String();
+					int index = materialName.IndexOf(':');
 					// Only the text after the first ':' is used as the material name, so "lib:Red"
 					// looks up "Red".
-					text = index != -1 ? text.Substring(index + 1) : text;
-					material = materialCollection[text];
+					materialName = index != -1 ? materialName.Substring(index + 1) : materialName;
+					material = materialCollection[materialName];
 				}
 				else if (commandType == CommandType.SmoothShading)
 				{
-					Console.WriteLine($"Smooth shading: {commAd.SmoothShading()}");
+					Console.WriteLine($"Smooth shading: {command.SmoothShading()}");
 				}
 				else if (commandType == CommandType.Line)
 				{
@@ -170,7 +170,7 @@ public class ObjFile
 					}
 					// The mesh collected before this "o" line is added even if it is empty, so a
 					// file starting with "o" yields an empty first mesh.
-					list.Add(mesh);
+					meshes.Add(mesh);
 					ResetLocals();
 					mesh = new Mesh();
 				}
@@ -185,61 +185,61 @@ public class ObjFile
 		{
 			mesh.Add(cSub);
 		}
-		list.Add(mesh);
+		meshes.Add(mesh);
 		// The stream is closed only on success. On a parse error it stays open.
 		stream.Close();
-		return new Object3D(list);
+		return new Object3D(meshes);
 	}
 
 	private static Command ConsumeCommand(ResourceStream stream)
 	{
-		int num = stream.ReadByte();
-		if (num == -1)
+		int character = stream.ReadByte();
+		if (character == -1)
 		{
 			return Command.EndOfFile;
 		}
-		switch (num)
+		switch (character)
 		{
-			case 118:
-				num = stream.ReadByte();
-				return num switch
+			case 'v':
+				character = stream.ReadByte();
+				return character switch
 				{
-					32 => new Command(CommandType.Vertex, stream, ignoreFirst: false), 
-					110 => new Command(CommandType.VertexNormal, stream), 
-					116 => new Command(CommandType.VertexTexture, stream), 
-					_ => throw new Lycoris.Core.Exception.FileFormatException($"Unexpected vertex command: v{(char)num} on line {stream.Lines + 1}"), 
+					' ' => new Command(CommandType.Vertex, stream, ignoreFirst: false), 
+					'n' => new Command(CommandType.VertexNormal, stream), 
+					't' => new Command(CommandType.VertexTexture, stream), 
+					_ => throw new FileFormatException($"Unexpected vertex command: v{(char)character} on line {stream.Lines + 1}"), 
 				};
-			case 102:
+			case 'f':
 				return new Command(CommandType.Face, stream);
-			case 109:
+			case 'm':
 				if (stream.Matches("tllib", true))
 				{
 					return new Command(CommandType.MaterialLib, stream);
 				}
 				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
-			case 117:
+			case 'u':
 				if (stream.Matches("semtl", true))
 				{
 					return new Command(CommandType.UseMaterial, stream);
 				}
 				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
-			case 35:
+			case '#':
 				new Command(CommandType.Comment, stream, ignoreFirst: false);
 				return ConsumeCommand(stream);
-			case 111:
+			case 'o':
 				return new Command(CommandType.Object, stream);
-			case 103:
+			case 'g':
 				// The byte after "g" is kept, since the first character is not skipped here.
 				return new Command(CommandType.Group, stream, ignoreFirst: false);
-			case 115:
+			case 's':
 				return new Command(CommandType.SmoothShading, stream);
-			case 108:
+			case 'l':
 				return new Command(CommandType.Line, stream);
-			case 13:
-			case 10:
+			case '\r':
+			case '\n':
 				return ConsumeCommand(stream);
 			default:
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command: {(char)num} on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command: {(char)character} on line {stream.Lines + 1}");
 		}
 	}
 
@@ -273,40 +273,38 @@ public class ObjFile
 		public Command(CommandType commandType, ResourceStream stream, bool ignoreFirst = true)
 			: this(commandType)
 		{
-			int num = 0;
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-			bool flag = commandType != CommandType.Comment;
+			bool collecting = commandType != CommandType.Comment;
 			if (ignoreFirst)
 			{
 				stream.ReadByte();
 			}
-			bool flag2 = true;
+			bool lineStart = true;
 			while (true)
 			{
-				num = stream.ReadByte();
-				int num2 = num;
-				if (num2 == -1 || num2 == 10)
+				int character = stream.ReadByte();
+				if (character == -1 || character == '\n')
 				{
 					break;
 				}
-				if (num == 32 || num == 13)
+				if (character == ' ' || character == '\r')
 				{
-					if (!flag2 && stringBuilder.Length > 0)
+					if (!lineStart && stringBuilder.Length > 0)
 					{
 						arguments.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
 					}
 					continue;
 				}
-				if (num == 35)
+				if (character == '#')
 				{
-					flag = false;
+					collecting = false;
 					continue;
 				}
-				flag2 = false;
-				if (flag)
+				lineStart = false;
+				if (collecting)
 				{
-					stringBuilder.Append((char)num);
+					stringBuilder.Append((char)character);
 				}
 			}
 			if (stringBuilder.Length > 0)
@@ -319,10 +317,10 @@ public class ObjFile
 		{
 			// Parses "p", "p/t", "p//n" or "p/t/n". Empty or missing parts become null. Negative
 			// relative indices are not handled and fail in ToAnyVertex.
-			string[] array = arguments[arg].Split("/");
-			int position = int.Parse(array[0]);
-			int? texture = ((array.Length > 1 && array[1].Length > 0) ? new int?(int.Parse(array[1])) : ((int?)null));
-			return new FaceVertex(position, texture, (array.Length > 2 && array[2].Length > 0) ? new int?(int.Parse(array[2])) : ((int?)null));
+			string[] parts = arguments[arg].Split("/");
+			int position = int.Parse(parts[0]);
+			int? texture = parts.Length > 1 && parts[1].Length > 0 ? int.Parse(parts[1]) : null;
+			return new FaceVertex(position, texture, parts.Length > 2 && parts[2].Length > 0 ? int.Parse(parts[2]) : null);
 		}
 
 		/// <summary>
