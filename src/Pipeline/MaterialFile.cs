@@ -51,73 +51,73 @@ public class MaterialFile
 		MaterialCollection collection = new MaterialCollection();
 		try
 		{
-			Command commAd;
+			Command command;
 			// Commands are compared with ==, which calls Equals; the EndOfFile sentinel is matched
 			// by reference.
-			while ((commAd = ConsumeCommand(stream)) != Command.EndOfFile)
+			while ((command = ConsumeCommand(stream)) != Command.EndOfFile)
 			{
-				string text = default(string);
-				switch (commAd.CommandType)
+				string argument;
+				switch (command.CommandType)
 				{
 					case CommandType.NewMaterial:
-						text = commAd.String();
-						material = new SimpleMaterial(text);
+						argument = command.String();
+						material = new SimpleMaterial(argument);
 						// A repeated material name replaces the earlier entry under that key.
-						collection[text] = material;
+						collection[argument] = material;
 						break;
 					case CommandType.AmbientColor:
-						material.AmbientColor = commAd.Vector3();
+						material.AmbientColor = command.Vector3();
 						break;
 					case CommandType.DiffuseColor:
-						material.DiffuseColor = commAd.Vector3();
+						material.DiffuseColor = command.Vector3();
 						break;
 					case CommandType.SpecularColor:
-						material.SpecularColor = commAd.Vector3();
+						material.SpecularColor = command.Vector3();
 						break;
 					case CommandType.EmissiveColor:
-						material.EmissiveColor = commAd.Vector3();
+						material.EmissiveColor = command.Vector3();
 						break;
 					case CommandType.SpecularExponent:
-						material.SpecularExponent = commAd.Float();
+						material.SpecularExponent = command.Float();
 						break;
 					case CommandType.Opacity:
 						// The "Tr" form is turned into Opacity with Inverted set when parsed, so
 						// one case covers both "d" and "Tr". For example, "Tr 0.25" gives an
 						// opacity of 0.75.
-						material.Opacity = commAd.Opactiy;
+						material.Opacity = command.Opacity;
 						break;
 					case CommandType.TransmissionFilterColor:
 						// With varargs, missing components repeat the last one given, so "Tf 0.5"
 						// becomes (0.5, 0.5, 0.5).
-						material.TransmissionFilterColor = commAd.Vector3(varargs: true);
+						material.TransmissionFilterColor = command.Vector3(varargs: true);
 						break;
 					case CommandType.Refraction:
-						material.Refraction = commAd.Float();
+						material.Refraction = command.Float();
 						break;
 					case CommandType.TextureKd:
 						{
 							// Arguments are walked in order, and "-s" takes the next three as the
 							// texture scale. Any other argument is loaded as the texture, so with
 							// several file names the last one wins.
-							for (int i = 0; i < commAd.Args; i++)
+							for (int i = 0; i < command.Args; i++)
 							{
-								text = commAd.String(i);
-								if (text != null && text == "-s")
+								argument = command.String(i);
+								if (argument == "-s")
 								{
 									// The ++i calls run left to right, so X, Y and Z come from the
 									// three arguments after "-s". Fewer than three throws an index
 									// error.
-									material.TextureScale = new Vector3(commAd.Float(++i), commAd.Float(++i), commAd.Float(++i));
+									material.TextureScale = new Vector3(command.Float(++i), command.Float(++i), command.Float(++i));
 								}
 								else
 								{
-									material.Texture = Resources.LoadTexture(text);
+									material.Texture = Resources.LoadTexture(argument);
 								}
 							}
 							break;
 						}
 					case CommandType.Illum:
-						material.IlluminationType = commAd.Int();
+						material.IlluminationType = command.Int();
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -140,30 +140,30 @@ public class MaterialFile
 	/// </summary>
 	private static Command ConsumeCommand(ResourceStream stream)
 	{
-		int num = stream.ReadByte();
-		if (num == -1)
+		int character = stream.ReadByte();
+		if (character == -1)
 		{
 			return Command.EndOfFile;
 		}
-		switch (num)
+		switch (character)
 		{
-			case 75:
-				num = stream.ReadByte();
-				return num switch
+			case 'K':
+				character = stream.ReadByte();
+				return character switch
 				{
-					97 => new Command(CommandType.AmbientColor, stream), 
-					100 => new Command(CommandType.DiffuseColor, stream), 
-					115 => new Command(CommandType.SpecularColor, stream), 
-					101 => new Command(CommandType.EmissiveColor, stream), 
-					_ => throw new Lycoris.Core.Exception.FileFormatException($"Unexpected vertex command: K{(char)num} on line {stream.Lines + 1}"), 
+					'a' => new Command(CommandType.AmbientColor, stream), 
+					'd' => new Command(CommandType.DiffuseColor, stream), 
+					's' => new Command(CommandType.SpecularColor, stream), 
+					'e' => new Command(CommandType.EmissiveColor, stream), 
+					_ => throw new FileFormatException($"Unexpected vertex command: K{(char)character} on line {stream.Lines + 1}"), 
 				};
-			case 78:
-				num = stream.ReadByte();
+			case 'N':
+				character = stream.ReadByte();
 				// Only "Ni" and "Ns" are accepted. Any other second byte falls through to the
 				// throw below.
-				if (num != 105)
+				if (character != 'i')
 				{
-					if (num == 115)
+					if (character == 's')
 					{
 						return new Command(CommandType.SpecularExponent, stream);
 					}
@@ -172,12 +172,12 @@ public class MaterialFile
 				{
 					return new Command(CommandType.Refraction, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected vertex command: N{(char)num} on line {stream.Lines + 1}");
-			case 84:
-				num = stream.ReadByte();
-				if (num != 102)
+				throw new FileFormatException($"Unexpected vertex command: N{(char)character} on line {stream.Lines + 1}");
+			case 'T':
+				character = stream.ReadByte();
+				if (character != 'f')
 				{
-					if (num == 114)
+					if (character == 'r')
 					{
 						return new Command(CommandType.OpacityInverted, stream);
 					}
@@ -186,44 +186,44 @@ public class MaterialFile
 				{
 					return new Command(CommandType.TransmissionFilterColor, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected vertex command: T{(char)num} on line {stream.Lines + 1}");
-			case 100:
+				throw new FileFormatException($"Unexpected vertex command: T{(char)character} on line {stream.Lines + 1}");
+			case 'd':
 				return new Command(CommandType.Opacity, stream);
-			case 109:
+			case 'm':
 				// By this point "m" has been consumed, and the rest must match before the final
 				// byte is checked, which allows only "map_Kd".
 				if (!stream.Matches("ap_K", true))
 				{
 					throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 				}
-				num = stream.ReadByte();
-				if (num == 100)
+				character = stream.ReadByte();
+				if (character == 'd')
 				{
 					return new Command(CommandType.TextureKd, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected command: map_K{(char)num} on line {stream.Lines + 1}");
-			case 105:
+				throw new FileFormatException($"Unexpected command: map_K{(char)character} on line {stream.Lines + 1}");
+			case 'i':
 				if (stream.Matches("llum", true))
 				{
 					return new Command(CommandType.Illum, stream);
 				}
 				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
-			case 110:
+			case 'n':
 				if (stream.Matches("ewmtl", true))
 				{
 					return new Command(CommandType.NewMaterial, stream);
 				}
 				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
-			case 35:
+			case '#':
 				// The comment line is read only to advance the stream past it. Its text is
 				// dropped.
 				new Command(CommandType.Comment, stream, ignoreFirst: false);
 				return ConsumeCommand(stream);
-			case 13:
-			case 10:
+			case '\r':
+			case '\n':
 				return ConsumeCommand(stream);
 			default:
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command: {(char)num} on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command: {(char)character} on line {stream.Lines + 1}");
 		}
 	}
 
@@ -261,44 +261,42 @@ public class MaterialFile
 		public Command(CommandType commandType, ResourceStream stream, bool ignoreFirst = true)
 			: this(commandType)
 		{
-			int num = 0;
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			// Comment text is never kept. A '#' inside a line also stops collecting for the rest
 			// of that line.
-			bool flag = commandType != CommandType.Comment;
+			bool collecting = commandType != CommandType.Comment;
 			if (ignoreFirst)
 			{
 				stream.ReadByte();
 			}
 			// Leading spaces are skipped until the first non-space byte, and repeated spaces later in
 			// the line add no empty strings.
-			bool flag2 = true;
+			bool lineStart = true;
 			while (true)
 			{
-				num = stream.ReadByte();
-				int num2 = num;
-				if (num2 == -1 || num2 == 10)
+				int character = stream.ReadByte();
+				if (character == -1 || character == '\n')
 				{
 					break;
 				}
-				if (num == 32 || num == 13)
+				if (character == ' ' || character == '\r')
 				{
-					if (!flag2 && stringBuilder.Length > 0)
+					if (!lineStart && stringBuilder.Length > 0)
 					{
 						arguments.Add(stringBuilder.ToString());
 						stringBuilder.Clear();
 					}
 					continue;
 				}
-				if (num == 35)
+				if (character == '#')
 				{
-					flag = false;
+					collecting = false;
 					continue;
 				}
-				flag2 = false;
-				if (flag)
+				lineStart = false;
+				if (collecting)
 				{
-					stringBuilder.Append((char)num);
+					stringBuilder.Append((char)character);
 				}
 			}
 			if (stringBuilder.Length > 0)
@@ -335,16 +333,16 @@ public class MaterialFile
 			return float.Parse(arguments[arg], CultureInfo.InvariantCulture);
 		}
 
-		public float Opactiy
+		public float Opacity
 		{
 			get
 			{
-				float num = float.Parse(arguments[0], CultureInfo.InvariantCulture);
+				float opacity = float.Parse(arguments[0], CultureInfo.InvariantCulture);
 				if (Inverted)
 				{
-					num = 1f - num;
+					opacity = 1f - opacity;
 				}
-				return num;
+				return opacity;
 			}
 		}
 
@@ -359,14 +357,14 @@ public class MaterialFile
 
 		public Vector3 Vector3(bool varargs = false)
 		{
-			float num = Float();
+			float x = Float();
 			if (!varargs)
 			{
-				return new Vector3(num, Float(1), Float(2));
+				return new Vector3(x, Float(1), Float(2));
 			}
-			float num2 = ((Args > 1) ? Float(1) : num);
-			float num3 = ((Args > 2) ? Float(2) : num2);
-			return new Vector3(num, num2, num3);
+			float y = Args > 1 ? Float(1) : x;
+			float z = Args > 2 ? Float(2) : y;
+			return new Vector3(x, y, z);
 		}
 
 		public Vector2 Vector2()
