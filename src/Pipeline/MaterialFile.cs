@@ -128,7 +128,7 @@ public class MaterialFile
 		{
 			// Every failure, including a FileFormatException thrown by ConsumeCommand, is wrapped
 			// again here with the current line number.
-			throw new Lycoris.Core.Exception.FileFormatException($"Failed to parse command at line {stream.Lines + 1}", exception);
+			throw new FileFormatException($"Failed to parse command at line {stream.Lines + 1}", exception);
 		}
 		return collection;
 	}
@@ -194,7 +194,7 @@ public class MaterialFile
 				// byte is checked, which allows only "map_Kd".
 				if (!stream.Matches("ap_K", true))
 				{
-					throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
+					throw new FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 				}
 				character = stream.ReadByte();
 				if (character == 'd')
@@ -207,13 +207,13 @@ public class MaterialFile
 				{
 					return new Command(CommandType.Illum, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 			case 'n':
 				if (stream.Matches("ewmtl", true))
 				{
 					return new Command(CommandType.NewMaterial, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 			case '#':
 				// The comment line is read only to advance the stream past it. Its text is
 				// dropped.

@@ -178,7 +178,7 @@ public class ObjFile
 		}
 		catch (Exception exception)
 		{
-			throw new Lycoris.Core.Exception.FileFormatException($"Failed to parse command at line {stream.Lines + 1}", exception);
+			throw new FileFormatException($"Failed to parse command at line {stream.Lines + 1}", exception);
 		}
 		SimpleSubMesh cSub = CreateSubMesh();
 		if (!cSub.IsEmpty)
@@ -216,13 +216,13 @@ public class ObjFile
 				{
 					return new Command(CommandType.MaterialLib, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 			case 'u':
 				if (stream.Matches("semtl", true))
 				{
 					return new Command(CommandType.UseMaterial, stream);
 				}
-				throw new Lycoris.Core.Exception.FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
+				throw new FileFormatException($"Unexpected expected command on line {stream.Lines + 1}");
 			case '#':
 				new Command(CommandType.Comment, stream, ignoreFirst: false);
 				return ConsumeCommand(stream);
