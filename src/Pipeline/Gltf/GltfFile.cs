@@ -210,8 +210,7 @@ public class GltfFile
             }
         }
         
-        Object3D thing = new Object3D(meshes);
-        return thing;
+        return new Object3D(meshes);
     }
 
     private bool ReadChunk(out GltfChunk? chunk)
