@@ -47,7 +47,7 @@ public abstract class PhysicsEngine
   /// <summary>
   ///   Checks if a ray hits a collider.
   /// </summary>
-  public abstract List<RaycastHit> RaycastAll(Vector3 raySourcePosition, Vector3 rayDirection);
+  public abstract List<RaycastHit> RaycastAll(Vector3 raySourcePosition, Vector3 rayEndPosition);
   
   
   /// <summary>

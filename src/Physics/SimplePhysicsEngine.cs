@@ -66,10 +66,10 @@ public class SimplePhysicsEngine : PhysicsEngine
     }
 
     /// <summary>
-    /// Every box collider that the segment from raySourcePosition to the end point rayDirection
+    /// Every box collider that the segment from raySourcePosition to rayEndPosition
     /// crosses, nearest first. A ray starting inside a box hits it at its source.
     /// </summary>
-    public override List<RaycastHit> RaycastAll(Vector3 raySourcePosition, Vector3 rayDirection)
+    public override List<RaycastHit> RaycastAll(Vector3 raySourcePosition, Vector3 rayEndPosition)
     {
         var hits = new List<RaycastHit>();
         foreach (var collider in Colliders)
@@ -80,10 +80,10 @@ public class SimplePhysicsEngine : PhysicsEngine
             // segment parameter t is the same in both spaces.
             var toLocal = Matrix.Invert(collider.Transform.World);
             var from = Vector3.Transform(raySourcePosition, toLocal);
-            var to = Vector3.Transform(rayDirection, toLocal);
+            var to = Vector3.Transform(rayEndPosition, toLocal);
             if (new Ray(from, to - from).Intersects(box) is { } t && t <= 1)
                 hits.Add(new RaycastHit(collider, raySourcePosition,
-                    raySourcePosition + (rayDirection - raySourcePosition) * t));
+                    raySourcePosition + (rayEndPosition - raySourcePosition) * t));
         }
 
         hits.Sort((a, b) => a.Distance.CompareTo(b.Distance));
