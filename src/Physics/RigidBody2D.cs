@@ -29,7 +29,7 @@ public interface RigidBody2D : Collider
     Move(0, y);
   }
 
-  public void ApplyForce(Vector2 velocity, Vector2 origin = default);
+  public void ApplyForce(Vector2 force, Vector2 origin = default);
 }
 
 [AllowUIUpdate]

@@ -39,13 +39,13 @@ public class RigidBody2DComponent : Component, RigidBody2D
     }
 
     /// <summary>
-    /// An impulse: Velocity changes by velocity / Mass. The origin is where it acts, relative to
+    /// An impulse: Velocity changes by force / Mass. The origin is where it acts, relative to
     /// the body's centre; an in-plane push there turns a body only about Z, which AngularVelocity
     /// (X and Y) does not hold, so the origin changes nothing here.
     /// </summary>
-    public void ApplyForce(Vector2 velocity, Vector2 origin = default)
+    public void ApplyForce(Vector2 force, Vector2 origin = default)
     {
-        Velocity += velocity / Mass;
+        Velocity += force / Mass;
     }
 
     /// <summary>
