@@ -10,4 +10,4 @@ public static class Order
     public const int Default = 0;
     public const int Early = (1 << 30) - 1;
     public const int Late = -1 << 30;
-};
+}
