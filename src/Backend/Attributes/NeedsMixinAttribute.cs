@@ -5,6 +5,6 @@ namespace Lycoris.Backend.Attributes;
 /// the interface (e.g. AddComponent) builds that class.
 /// </summary>
 [AttributeUsage(AttributeTargets.Interface)]
-public class NeedsMixinAttribute : System.Attribute
+public class NeedsMixinAttribute : Attribute
 {
 }

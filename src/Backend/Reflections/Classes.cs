@@ -11,7 +11,7 @@ public static class Classes
 {
     private static readonly Assembly Engine = typeof(Classes).Assembly;
 
-    public static IEnumerable<Type> GetTypesWithAttribute<TAttr>() where TAttr : System.Attribute =>
+    public static IEnumerable<Type> GetTypesWithAttribute<TAttr>() where TAttr : Attribute =>
         AllTypes().Where(t => t.IsDefined(typeof(TAttr), false));
 
     public static IEnumerable<Type> FindAllInheriting<T>(InheritFlags flags) => FindAllInheriting(typeof(T), flags);

@@ -42,7 +42,7 @@ public static class Fields
     /// <summary>
     /// Instance fields carrying the attribute, including private ones declared by base classes.
     /// </summary>
-    public static IEnumerable<FieldInfo> FindAllWith<TAttr>(Type type) where TAttr : System.Attribute
+    public static IEnumerable<FieldInfo> FindAllWith<TAttr>(Type type) where TAttr : Attribute
     {
         for (var t = type; t != null; t = t.BaseType)
             foreach (var field in t.GetFields(Declared | BindingFlags.Instance))
