@@ -115,7 +115,7 @@ public abstract class Component : LyEntity, IComponent
 
         // This sits before the early return, so an awake but inactive component still gets
         // OnEnable when no higher stage is requested.
-        if (lifecycle.HasFlag(Lifecycle.Active) && Lifecycle >= Lifecycle.Awake && Lifecycle.IsActive() == false)
+        if (lifecycle.HasFlag(Lifecycle.Active) && Lifecycle >= Lifecycle.Awake && !Lifecycle.IsActive())
         {
             OnEnable();
             OnComponentEnabled?.Invoke(this);
