@@ -59,7 +59,7 @@ public class SimpleText : GameObject
     {
         // Unhooking the old face stops its size changes from rebuilding this text after the face
         // is replaced.
-        if (this.fontFace != null!)
+        if (this.fontFace != null)
             this.fontFace.OnSizeChange -= HandleFontSizeChange;
         this.fontFace = fontFace;
         this.fontFace.OnSizeChange += HandleFontSizeChange;
@@ -83,7 +83,7 @@ public class SimpleText : GameObject
     {
         // The face may resize before any text is set; without this check CreateGlyphSpan would be
         // called with no text.
-        if (value != null!)
+        if (value != null)
             Renderer.Glyphs = FontFace.CreateGlyphSpan(value);
     }
 }
